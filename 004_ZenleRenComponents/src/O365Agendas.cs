@@ -1,0 +1,193 @@
+using Microsoft.Graph;
+using ZenleRen365.Shared;
+using ZenleRen.Components;
+using System.Net.Http.Json;
+using System.Text.Json;
+using System.Text;
+using System.Net.Http;
+
+namespace ZenleRen.Components
+{
+    /// <summary>
+    /// Loads and saves a user's agendas as JSON files under a ZenleRen/Agendas drive folder,
+    /// keeping the loaded copies in Agendas.
+    /// </summary>
+    public class O365Agendas
+    {
+        public List<Agenda> Agendas {get; set;}
+        public bool loaded {get;set;}
+        public int AgendaCount { get; set; }
+
+
+        DriveItem Root { get; set; }
+        DriveItem Parent { get; set; }
+        DriveItem zenleRenAgendasFolder { get; set; }
+
+        private GraphServiceClient _graph { get; set; }
+
+
+        /// <summary>
+        /// Must run before the other methods, which rely on _graph and zenleRenAgendasFolder being
+        /// set here.
+        /// </summary>
+        public async Task Setup(GraphServiceClient _Graph, HttpClient _http)
+        {
+            _graph = _Graph;
+            IDriveItemChildrenCollectionPage MainRoot;
+            Parent = await _graph.Me.Drive.Root
+              .Request()
+              .GetAsync();
+
+            Root = Parent;
+
+
+            MainRoot = await _graph.Me.Drive.Root.Children
+                .Request()
+                .GetAsync();
+
+            // Root is the fallback when no child is named ZenleRen, so a reference match with Root
+            // below means the folder is missing.
+            DriveItem zenleRenFolder = MainRoot.Where(a => a.Name == "ZenleRen").FirstOrDefault(Root);
+
+            if (zenleRenFolder == Root)
+            {
+                DriveItem newFolder = new DriveItem
+                {
+                    Name = "ZenleRen",
+                    Folder = new Folder { },
+                    AdditionalData = new Dictionary<string, object>()
+                    {
+                        {"@microsoft.grah.conflictBehvior", "rename" }
+                    }
+                };
+
+                zenleRenFolder = await _graph.Me.Drive.Root.Children.Request().AddAsync(newFolder);
+            }
+
+            MainRoot = await _graph.Me.Drive.Items[zenleRenFolder.Id].Children.Request().GetAsync();
+
+            // Same pattern: zenleRenFolder stands in for "not found" when no Agendas child exists.
+            zenleRenAgendasFolder = MainRoot.Where(a => a.Name == "Agendas").FirstOrDefault(zenleRenFolder);
+
+            if (zenleRenAgendasFolder == zenleRenFolder)
+            {
+                DriveItem newFolder = new DriveItem
+                {
+                    Name = "Agendas",
+                    Folder = new Folder { },
+                    AdditionalData = new Dictionary<string, object>()
+                    {
+                        {"@microsoft.grah.conflictBehvior", "rename" }
+                    }
+                };
+
+                zenleRenAgendasFolder = await _graph.Me.Drive.Items[zenleRenFolder.Id].Children.Request().AddAsync(newFolder);
+            }
+
+            MainRoot = await _graph.Me.Drive.Items[zenleRenAgendasFolder.Id].Children.Request().GetAsync();
+
+
+            // Counts every child of the folder, whatever its name or extension.
+            AgendaCount = MainRoot.Count;
+
+            Agendas = new List<Agenda>();
+            foreach (var myFile in MainRoot)
+            {
+                // Each item is fetched again so its AdditionalData carries the
+                // @microsoft.graph.downloadUrl entry read below.
+                var downloadDetails = await _graph.Me.Drive.Items[myFile.Id].Request().GetAsync();
+                object downloadValue = null;
+                downloadDetails.AdditionalData?.TryGetValue("@microsoft.graph.downloadUrl", out downloadValue);
+
+                // The content is downloaded through the plain HttpClient, not the Graph client.
+                var test1 = await _http.GetStringAsync(downloadValue.ToString());
+
+
+                Agenda myDbItem = JsonSerializer.Deserialize<Agenda>(test1);
+                Agendas.Add(myDbItem);
+            }
+
+            // Only set after every file has been read; if any step throws, it stays false.
+            loaded = true;
+
+        }
+
+        /// <summary>
+        /// Matches on Name plus ".agenda" and deletes every match; the in-memory Agendas list is
+        /// left unchanged.
+        /// </summary>
+        public async Task DeleteAsync(Agenda agenda)
+        {
+            Console.WriteLine("attempting to delete");
+
+            var MainRoot = await _graph.Me.Drive.Items[zenleRenAgendasFolder.Id].Children.Request().GetAsync();
+            foreach (var myFile in MainRoot)
+            {
+                if (myFile.Name == agenda.Name + ".agenda")
+                {
+                    await _graph.Me.Drive.Items[myFile.Id].Request().DeleteAsync();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Two steps: create an empty file item in the folder, then upload the JSON as its content.
+        /// </summary>
+        public async Task AddAsync(Agenda agenda)
+        {
+            Console.WriteLine("Attempting to Write");
+
+            string JsonString = JsonSerializer.Serialize(agenda);
+            string FileName = agenda.Name + ".agenda";
+
+            // The JSON is sent as UTF-8 bytes.
+            using (var mystream = new MemoryStream(Encoding.UTF8.GetBytes(JsonString)))
+            {
+                var newDriveItem = new DriveItem
+                {
+                    Name = FileName,
+                    File = new Microsoft.Graph.File()
+                };
+
+                var createItem = await _graph.Me.Drive.Items[zenleRenAgendasFolder.Id]
+                  .Children
+                  .Request()
+                  .AddAsync(newDriveItem);
+
+                await _graph.Me.Drive.Items[createItem.Id].Content.Request().PutAsync<Microsoft.Graph.DriveItem>(mystream);
+            }
+        }
+
+        /// <summary>
+        /// Overwrites the content of every file named Name plus ".agenda"; with no match nothing is
+        /// written, but the list below still changes.
+        /// </summary>
+        public async Task UpdateAsync(Agenda agenda)
+        {
+
+            var MainRoot = await _graph.Me.Drive.Items[zenleRenAgendasFolder.Id].Children.Request().GetAsync();
+            foreach (var myFile in MainRoot)
+            {
+                if (myFile.Name == agenda.Name + ".agenda")
+                {
+                    string JsonString = JsonSerializer.Serialize(agenda);
+
+
+                    using (var mystream = new MemoryStream(Encoding.UTF8.GetBytes(JsonString)))
+                    {
+                        Console.WriteLine("Updating Agenda");
+                        await _graph.Me.Drive.Items[myFile.Id].Content.Request().PutAsync<Microsoft.Graph.DriveItem>(mystream);
+                    }
+                }
+            }
+
+            // Remove uses reference equality, so the agenda moves to the end of the list, or is
+            // simply appended if it was not there.
+            Agendas.Remove(agenda);
+            Agendas.Add(agenda);
+
+        }
+
+
+    }
+}
