@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using ZenleRen365.Shared;
 using Radzen;
 using Radzen.Blazor;

@@ -109,7 +109,7 @@ public class MeetingDecisionsCard: ComponentBase {
                 // decision.
                 switch (decision.Status)
                 {
-                    case MeetingDecisionStatus.Approved:
+                    case MeetingDecisionStatus.Agreed:
                         content.OpenElement(11, "div");
                         content.AddAttribute(12, "class", "row");
                         content.OpenElement(13, "div");
@@ -149,7 +149,7 @@ public class MeetingDecisionsCard: ComponentBase {
                         content.CloseElement();
                         content.CloseElement();
                         break;
-                    case MeetingDecisionStatus.Open:
+                    case MeetingDecisionStatus.New:
                         content.OpenElement(35, "div");
                         content.AddAttribute(36, "class", "row");
                         content.OpenElement(37, "div");
@@ -167,7 +167,7 @@ public class MeetingDecisionsCard: ComponentBase {
                         content.CloseElement();
                         content.CloseElement();
                         break;
-                    case MeetingDecisionStatus.Deferred:
+                    case MeetingDecisionStatus.Pending:
                         content.OpenElement(47, "div");
                         content.AddAttribute(48, "class", "row");
                         content.OpenElement(49, "div");

@@ -1,4 +1,5 @@
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using ZenleRen365.Shared;
 using System.Reflection.Metadata.Ecma335;
 
@@ -50,6 +51,13 @@ namespace ZenleRen.Components
         public string? FunctionsGuid { get; set; }
 
         public List<MeetingNotesItem>? AdditionalNotes { get; set; }
+        public int CurrentAgendaItem { get; set; }
+        public DateTime ActualStart { get; set; }
+        public DateTime ActualEnd { get; set; }
+        public bool NotesMinimized { get; set; }
+        public string meetingId { get; set; }
+        public Recipient Organizer { get; set; }
+        public List<MeetingDecision> Decisions { get; set; } = new List<MeetingDecision>();
         /// <summary>
         /// Invoked synchronously; it is null when there are no subscribers.
         /// </summary>
@@ -80,6 +88,26 @@ namespace ZenleRen.Components
             this.AdditionalNotes = new List<MeetingNotesItem>();
             this.Status = MeetingStatus.NotStarted;
             this.ActionItems = new List<ZenleRenTask>();
+            this.meetingId = thisMeeting.Id;
+            this.Organizer = thisMeeting.Organizer;
+            SetAttendees(thisMeeting);
+
+            System.Console.WriteLine("Created New Meeting Object");
+
+          
+        }
+
+        /// <summary>
+        /// Re-reads the event from Graph and refreshes the attendees from it.
+        /// </summary>
+        public async Task ReloadAsync(GraphServiceClient _graph)
+        {
+            SetAttendees(await _graph.Me.Events[meetingId].GetAsync());
+            NotifyStateChanged();
+        }
+
+        private void SetAttendees(Event thisMeeting)
+        {
             this.Attendees = new List<MeetingAttendee>();
 
             foreach (var myAttendee in thisMeeting.Attendees)
@@ -91,10 +119,6 @@ namespace ZenleRen.Components
                     Presence = myAttendee.Status.Response.ToString()
                 });
             }
-
-            System.Console.WriteLine("Created New Meeting Object");
-
-          
         }
 
       
@@ -186,7 +210,15 @@ namespace ZenleRen.Components
 
         public string RemainingTime { get; set; }
 
-
+        public int CurrentAgendaItem { get; set; }
+        public DateTime ActualStart { get; set; }
+        public DateTime ActualEnd { get; set; }
+        public bool NotesMinimized { get; set; }
+        public string meetingId { get; set; }
+        public Recipient Organizer { get; set; }
+        public List<MeetingNotesItem>? AdditionalNotes { get; set; }
+        public List<MeetingDecision> Decisions { get; set; }
+        public Task ReloadAsync(GraphServiceClient _graph);
 
     }
 
@@ -201,9 +233,21 @@ namespace ZenleRen.Components
         Ended,
     }
 
+    /// <summary>
+    /// The state of one agenda item while the meeting runs.
+    /// </summary>
+    public enum AgendaItemStatus
+    {
+        NotStarted,
+        running,
+        completed,
+        overrun,
+    }
+
     public class MeetingAgendaItems
     {
         public bool isCompleted { get; set; }
+        public AgendaItemStatus status { get; set; }
         public string Title { get; set; }
         public TimeSpan Duration { get; set; }
         public DateTime estStartTime { get; set; }
@@ -225,6 +269,22 @@ namespace ZenleRen.Components
         {
 
         }
+    }
+
+    public enum MeetingDecisionStatus
+    {
+        New,
+        Agreed,
+        Pending,
+        Rejected,
+    }
+
+    public class MeetingDecision
+    {
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public MeetingDecisionStatus Status { get; set; }
+        public string IconName { get; set; }
     }
 
     public class MeetingAttendee

@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Radzen;
 using Microsoft.Extensions.Localization;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using Radzen.Blazor;
 
 namespace ZenleRen.Components;
@@ -37,13 +38,13 @@ public class MyTeamCard: ComponentBase {
     {
         // Fetches only the first page of joined teams; later pages are pulled by the iterator
         // below.
-        var myTeams = await _graph.Me.JoinedTeams.Request().GetAsync();
+        var myTeams = await _graph.Me.JoinedTeams.GetAsync();
         
         
         // The list is replaced before paging starts so every page the iterator visits is appended
         // to one list.
         teams = new List<Team>();
-        var pageIterator = PageIterator<Team>.CreatePageIterator(
+        var pageIterator = PageIterator<Team, TeamCollectionResponse>.CreatePageIterator(
             _graph,
             myTeams,
             (m) =>
@@ -53,8 +54,7 @@ public class MyTeamCard: ComponentBase {
                 // Returning true tells the iterator to keep going, so every team on every page is
                 // collected.
                 return true;
-            },
-            null
+            }
         );
         await pageIterator.IterateAsync();
         // ready is set only after all pages are in, so the render switches from the loading text

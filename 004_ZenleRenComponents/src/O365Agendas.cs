@@ -1,4 +1,5 @@
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using ZenleRen365.Shared;
 using ZenleRen.Components;
 using System.Net.Http.Json;
@@ -33,17 +34,15 @@ namespace ZenleRen.Components
         public async Task Setup(GraphServiceClient _Graph, HttpClient _http)
         {
             _graph = _Graph;
-            IDriveItemChildrenCollectionPage MainRoot;
-            Parent = await _graph.Me.Drive.Root
-              .Request()
+            List<DriveItem> MainRoot;
+            Parent = await _graph.Drives["me"].Root
               .GetAsync();
 
             Root = Parent;
 
 
-            MainRoot = await _graph.Me.Drive.Root.Children
-                .Request()
-                .GetAsync();
+            MainRoot = (await _graph.Drives["me"].Items[Root.Id].Children
+                .GetAsync()).Value;
 
             // Root is the fallback when no child is named ZenleRen, so a reference match with Root
             // below means the folder is missing.
@@ -61,10 +60,10 @@ namespace ZenleRen.Components
                     }
                 };
 
-                zenleRenFolder = await _graph.Me.Drive.Root.Children.Request().AddAsync(newFolder);
+                zenleRenFolder = await _graph.Drives["me"].Items[Root.Id].Children.PostAsync(newFolder);
             }
 
-            MainRoot = await _graph.Me.Drive.Items[zenleRenFolder.Id].Children.Request().GetAsync();
+            MainRoot = (await _graph.Drives["me"].Items[zenleRenFolder.Id].Children.GetAsync()).Value;
 
             // Same pattern: zenleRenFolder stands in for "not found" when no Agendas child exists.
             zenleRenAgendasFolder = MainRoot.Where(a => a.Name == "Agendas").FirstOrDefault(zenleRenFolder);
@@ -81,10 +80,10 @@ namespace ZenleRen.Components
                     }
                 };
 
-                zenleRenAgendasFolder = await _graph.Me.Drive.Items[zenleRenFolder.Id].Children.Request().AddAsync(newFolder);
+                zenleRenAgendasFolder = await _graph.Drives["me"].Items[zenleRenFolder.Id].Children.PostAsync(newFolder);
             }
 
-            MainRoot = await _graph.Me.Drive.Items[zenleRenAgendasFolder.Id].Children.Request().GetAsync();
+            MainRoot = (await _graph.Drives["me"].Items[zenleRenAgendasFolder.Id].Children.GetAsync()).Value;
 
 
             // Counts every child of the folder, whatever its name or extension.
@@ -95,7 +94,7 @@ namespace ZenleRen.Components
             {
                 // Each item is fetched again so its AdditionalData carries the
                 // @microsoft.graph.downloadUrl entry read below.
-                var downloadDetails = await _graph.Me.Drive.Items[myFile.Id].Request().GetAsync();
+                var downloadDetails = await _graph.Drives["me"].Items[myFile.Id].GetAsync();
                 object downloadValue = null;
                 downloadDetails.AdditionalData?.TryGetValue("@microsoft.graph.downloadUrl", out downloadValue);
 
@@ -120,12 +119,12 @@ namespace ZenleRen.Components
         {
             Console.WriteLine("attempting to delete");
 
-            var MainRoot = await _graph.Me.Drive.Items[zenleRenAgendasFolder.Id].Children.Request().GetAsync();
+            var MainRoot = (await _graph.Drives["me"].Items[zenleRenAgendasFolder.Id].Children.GetAsync()).Value;
             foreach (var myFile in MainRoot)
             {
                 if (myFile.Name == agenda.Name + ".agenda")
                 {
-                    await _graph.Me.Drive.Items[myFile.Id].Request().DeleteAsync();
+                    await _graph.Drives["me"].Items[myFile.Id].DeleteAsync();
                 }
             }
         }
@@ -146,15 +145,14 @@ namespace ZenleRen.Components
                 var newDriveItem = new DriveItem
                 {
                     Name = FileName,
-                    File = new Microsoft.Graph.File()
+                    File = new FileObject()
                 };
 
-                var createItem = await _graph.Me.Drive.Items[zenleRenAgendasFolder.Id]
+                var createItem = await _graph.Drives["me"].Items[zenleRenAgendasFolder.Id]
                   .Children
-                  .Request()
-                  .AddAsync(newDriveItem);
+                  .PostAsync(newDriveItem);
 
-                await _graph.Me.Drive.Items[createItem.Id].Content.Request().PutAsync<Microsoft.Graph.DriveItem>(mystream);
+                await _graph.Drives["me"].Items[createItem.Id].Content.PutAsync(mystream);
             }
         }
 
@@ -165,7 +163,7 @@ namespace ZenleRen.Components
         public async Task UpdateAsync(Agenda agenda)
         {
 
-            var MainRoot = await _graph.Me.Drive.Items[zenleRenAgendasFolder.Id].Children.Request().GetAsync();
+            var MainRoot = (await _graph.Drives["me"].Items[zenleRenAgendasFolder.Id].Children.GetAsync()).Value;
             foreach (var myFile in MainRoot)
             {
                 if (myFile.Name == agenda.Name + ".agenda")
@@ -176,7 +174,7 @@ namespace ZenleRen.Components
                     using (var mystream = new MemoryStream(Encoding.UTF8.GetBytes(JsonString)))
                     {
                         Console.WriteLine("Updating Agenda");
-                        await _graph.Me.Drive.Items[myFile.Id].Content.Request().PutAsync<Microsoft.Graph.DriveItem>(mystream);
+                        await _graph.Drives["me"].Items[myFile.Id].Content.PutAsync(mystream);
                     }
                 }
             }

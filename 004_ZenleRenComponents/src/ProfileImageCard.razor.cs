@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using ZenleRen365.Shared;
 
 

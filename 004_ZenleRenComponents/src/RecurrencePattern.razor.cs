@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using ZenleRen365.Shared;
 using Radzen;
 using Radzen.Blazor;
@@ -67,7 +68,7 @@ namespace ZenleRen.Components
         DateTime RecurrenceStart = DateTime.Now;
         DateTime RecurrenceEnd = DateTime.Now.AddYears(1);
         int occurances { get; set; } = 10;
-        Microsoft.Graph.RecurrencePattern thisPattern { get; set; } = new Microsoft.Graph.RecurrencePattern();
+        Microsoft.Graph.Models.RecurrencePattern thisPattern { get; set; } = new Microsoft.Graph.Models.RecurrencePattern();
         /// <summary>
         /// Parameters are assigned before OnInitialized runs. That makes dueDate available here, so
         /// the field initialisers based on DateTime.Now are replaced by values derived from
@@ -114,7 +115,7 @@ namespace ZenleRen.Components
             RecurrenceRange thisRecurrenceRange = new RecurrenceRange();
             // The range start comes from the startDate parameter and keeps only the calendar date.
             // The time of day is discarded.
-            thisRecurrenceRange.StartDate = new Microsoft.Graph.Date(startDate.Year, startDate.Month, startDate.Day);
+            thisRecurrenceRange.StartDate = new Microsoft.Kiota.Abstractions.Date(startDate.Year, startDate.Month, startDate.Day);
             // These checks run in order, and a later match overwrites Type. If more than one flag
             // is true, EndDate wins over Numbered, and Numbered wins over NoEnd. If no flag is
             // true, Type stays unset.
@@ -131,7 +132,7 @@ namespace ZenleRen.Components
             {
                 thisRecurrenceRange.Type = RecurrenceRangeType.EndDate;
                 // Only the date part of RecurrenceEnd is kept.
-                thisRecurrenceRange.EndDate = new Microsoft.Graph.Date((int)RecurrenceEnd.Year, (int)RecurrenceEnd.Month, (int)RecurrenceEnd.Day);
+                thisRecurrenceRange.EndDate = new Microsoft.Kiota.Abstractions.Date((int)RecurrenceEnd.Year, (int)RecurrenceEnd.Month, (int)RecurrenceEnd.Day);
             }
             // The pattern and range are returned together. Cancelling instead closes the dialog
             // with no result.
@@ -145,33 +146,33 @@ namespace ZenleRen.Components
         /// Sunday, to Graph weekdays. This numbering differs from DayTypes, where Sunday is 1. Any
         /// value outside 1 to 7 is dropped. An empty selection gives an empty list, not null.
         /// </summary>
-        IEnumerable<Microsoft.Graph.DayOfWeek> getDaysOfWeek()
+        List<DayOfWeekObject?> getDaysOfWeek()
         {
-            List<Microsoft.Graph.DayOfWeek> thisReturn = new List<Microsoft.Graph.DayOfWeek>();
+            List<DayOfWeekObject?> thisReturn = new List<DayOfWeekObject?>();
             foreach(int dayNum in DaysOfWeek)
             {
                 switch (dayNum)
                 {
                     case 1:
-                        thisReturn.Add(Microsoft.Graph.DayOfWeek.Monday);
+                        thisReturn.Add(DayOfWeekObject.Monday);
                         break;
                     case 2:
-                        thisReturn.Add(Microsoft.Graph.DayOfWeek.Tuesday);
+                        thisReturn.Add(DayOfWeekObject.Tuesday);
                         break;
                     case 3:
-                        thisReturn.Add(Microsoft.Graph.DayOfWeek.Wednesday);
+                        thisReturn.Add(DayOfWeekObject.Wednesday);
                         break;
                     case 4:
-                        thisReturn.Add(Microsoft.Graph.DayOfWeek.Thursday);
+                        thisReturn.Add(DayOfWeekObject.Thursday);
                         break;
                     case 5:
-                        thisReturn.Add(Microsoft.Graph.DayOfWeek.Friday);
+                        thisReturn.Add(DayOfWeekObject.Friday);
                         break;
                     case 6:
-                        thisReturn.Add(Microsoft.Graph.DayOfWeek.Saturday);
+                        thisReturn.Add(DayOfWeekObject.Saturday);
                         break;
                     case 7:
-                        thisReturn.Add(Microsoft.Graph.DayOfWeek.Sunday);
+                        thisReturn.Add(DayOfWeekObject.Sunday);
                         break;
                     default:
                         break;

@@ -13,5 +13,7 @@ namespace ZenleRen.Components
         public string Owner { get; set; }
         public decimal Percentage { get; set; }
         public TimeSpan Duration { get; set; }
+        [JsonIgnore]
+        public bool EditMode { get; set; }
     }
 }
