@@ -1,7 +1,9 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using GraphStandIn;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using Microsoft.Kiota.Abstractions.Authentication;
 using Radzen;
 using Radzen.Blazor;
@@ -23,7 +25,46 @@ public abstract class ComponentTestBase : BunitContext
         Services.AddScoped<ZenleRenUser>();
         Services.AddScoped<ActivityLogService>();
         Services.AddScoped<AppConfiguration>();
-        Services.AddSingleton(new GraphServiceClient(new HttpClient(), new AnonymousAuthenticationProvider(), "http://127.0.0.1:9/v1.0"));
+        Services.AddSingleton(new HttpClient());
+        Services.AddSingleton(_ => StartGraphStandIn());
+    }
+
+    private Microsoft.AspNetCore.Builder.WebApplication _graphStandIn;
+
+    /// <summary>
+    /// The program's GraphServiceClient, pointed at the Graph stand-in, which starts on loopback
+    /// with the tests' data when a test or component first asks for it.
+    /// </summary>
+    protected GraphServiceClient Graph => Services.GetRequiredService<GraphServiceClient>();
+
+    private GraphServiceClient StartGraphStandIn()
+    {
+        _graphStandIn = GraphStandInApp.Create(new[] { "--urls", "http://127.0.0.1:0", "--GraphData", Path.Combine(AppContext.BaseDirectory, "graphdata.tests.json"), "--PageSize", "5" });
+        _graphStandIn.StartAsync().GetAwaiter().GetResult();
+        return new GraphServiceClient(new HttpClient(), new AnonymousAuthenticationProvider(), _graphStandIn.Urls.First() + "/v1.0");
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        _graphStandIn?.DisposeAsync().AsTask().GetAwaiter().GetResult();
+    }
+
+    /// <summary>
+    /// The drive item at the path below the root, or null.
+    /// </summary>
+    protected async Task<DriveItem> DriveItemAt(params string[] path)
+    {
+        var item = await Graph.Drives["me"].Root.GetAsync();
+        foreach (var name in path)
+        {
+            item = (await Graph.Drives["me"].Items[item.Id].Children.GetAsync()).Value.FirstOrDefault(c => c.Name == name);
+            if (item == null)
+            {
+                return null;
+            }
+        }
+        return item;
     }
 
     protected IRenderedComponent<RadzenDialog> Dialogs { get; private set; }
