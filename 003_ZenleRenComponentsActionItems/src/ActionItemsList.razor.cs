@@ -350,7 +350,7 @@ namespace ZenleRen.Components.ActionItems
                         cell.AddAttribute(73, "Value", context.Completed);
                         // The checkbox only displays Completed. Changes go through CheckedClick,
                         // which updates the model and calls Graph before reloading.
-                        cell.AddAttribute(74, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async () => await CheckedClick(context)));
+                        cell.AddAttribute(74, "Change", EventCallback.Factory.Create<bool>(this, async () => await CheckedClick(context)));
                         cell.CloseComponent();
                     }));
                     columns.CloseComponent();

@@ -6,6 +6,7 @@ using Radzen.Blazor;
 using Radzen;
 using ZenleRen.Components;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using System.Text.Json;
 using Microsoft.Extensions.Localization;
 
@@ -48,10 +49,10 @@ public partial class EditActionItem
     }
     private async Task OnSubmit(ZenleRen365.Shared.ZenleRenTask model)
     {
-        Importance importance = Microsoft.Graph.Importance.Normal;
-        if (rating == 3) { importance = Microsoft.Graph.Importance.High; }
+        Importance importance = Microsoft.Graph.Models.Importance.Normal;
+        if (rating == 3) { importance = Microsoft.Graph.Models.Importance.High; }
         // A rating of 0 or 1 counts as Low, 3 as High, and anything else stays Normal.
-        if (rating < 2) { importance = Microsoft.Graph.Importance.Low; }
+        if (rating < 2) { importance = Microsoft.Graph.Models.Importance.Low; }
         TodoTask todoTask = new TodoTask();
 
         //We can check if a repeat was added here - we need to be careful about how we set up repeats.
@@ -98,10 +99,10 @@ public partial class EditActionItem
 
         Console.WriteLine(JsonSerializer.Serialize(todoTask));
 
-        var lists = await _graph.Me.Todo.Lists.Request().GetAsync();
+        var lists = await _graph.Me.Todo.Lists.GetAsync();
         // Writes to the first list returned, so model.id must belong to a task in that list; an
         // empty result makes lists[0] throw before the dialog closes.
-        await _graph.Me.Todo.Lists[lists[0].Id].Tasks[model.id].Request().UpdateAsync(todoTask);
+        await _graph.Me.Todo.Lists[lists.Value[0].Id].Tasks[model.id].PatchAsync(todoTask);
         _dialogService.Close(model);
     }
     private void Cancel()

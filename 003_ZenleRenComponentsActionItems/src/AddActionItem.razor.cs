@@ -3,7 +3,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.Graph;
-using AlveNix.Shared;
+using Microsoft.Graph.Models;
+using ZenleRen365.Shared;
 using Radzen;
 using Radzen.Blazor;
 using System.Diagnostics;
@@ -20,7 +21,7 @@ namespace ZenleRen.Components.ActionItems
         [Inject]
         private ActivityLogService _logger { get; set; }
         [Inject]
-        private IStringLocalizer<alveNixStrings> Loc { get; set; }
+        private IStringLocalizer<zenleRen365Strings> Loc { get; set; }
         [Parameter]
         public ZenleRenTask model { get; set; } = new ZenleRenTask();
         [Inject]
@@ -128,10 +129,9 @@ namespace ZenleRen.Components.ActionItems
                 // The task goes into whichever list Graph returns first. If the user has no lists,
                 // indexing [0] throws, and the catch below reports that as a notification like any
                 // other Graph failure.
-                var todoListPost = await _graph.Me.Todo.Lists.Request().GetAsync();
-                await _graph.Me.Todo.Lists[todoListPost[0].Id].Tasks
-               .Request()
-               .AddAsync(todoTask);
+                var todoListPost = await _graph.Me.Todo.Lists.GetAsync();
+                model.id = (await _graph.Me.Todo.Lists[todoListPost.Value[0].Id].Tasks
+               .PostAsync(todoTask)).Id;
                 mysw.Stop();
                 // The log entry is written only after AddAsync returns, so a failed save is never
                 // logged as "Saved".

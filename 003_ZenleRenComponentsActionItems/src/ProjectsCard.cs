@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using ZenleRen365.Shared;
 using Radzen;
 using Radzen.Blazor;
@@ -29,8 +30,8 @@ public class ProjectsCard : ComponentBase
         plans = new List<PlannerPlan>();
         // The first request returns only one page; the page iterator follows the next links so
         // plans holds every plan.
-        var ps = await _graph.Me.Planner.Plans.Request().GetAsync();
-        await PageIterator<PlannerPlan>.CreatePageIterator(
+        var ps = await _graph.Me.Planner.Plans.GetAsync();
+        await PageIterator<PlannerPlan, PlannerPlanCollectionResponse>.CreatePageIterator(
                   _graph, ps,
                   (p) => {
                       plans.Add(p);

@@ -22,9 +22,10 @@ public class AgendasCrudTests : ComponentTestBase
     public async Task CreatesEditsAndDeletesAnAgendaFile()
     {
         var cut = RenderWithDialogs<AgendasCRUD>();
-        cut.WaitForState(() => cut.RenderCount > 1, TimeSpan.FromSeconds(10));
+        cut.WaitForState(() => cut.RenderCount > 1, Wait);
 
         cut.FindAll("button").First(b => b.TextContent.Contains("CreateNew")).Click();
+        InDialog("textarea");
         Dialogs.FindAll("input")[0].Change("Weekly");
         Dialogs.Find("textarea").Change("Team sync");
         Dialogs.FindAll("input")[1].Change("Intro");
@@ -32,19 +33,19 @@ public class AgendasCrudTests : ComponentTestBase
         Dialogs.FindAll("button").First(b => b.InnerHtml.Contains("add")).Click();
         Dialogs.FindAll("button").First(b => b.TextContent.Contains("Save")).Click();
 
-        cut.WaitForAssertion(() => Assert.Contains("[1]", cut.Markup), TimeSpan.FromSeconds(10));
+        cut.WaitForAssertion(() => Assert.Contains("[1]", cut.Markup), Wait);
         Assert.Contains("Team sync", cut.Find("tbody").TextContent);
         var stored = await StoredAgenda("Weekly");
         Assert.Equal(("Team sync", "Intro", 60m), (stored.Description, stored.Items.Single().Title, stored.Items.Single().Percentage));
 
         cut.FindAll("tbody i").First(i => i.TextContent == "edit").Click();
-        Dialogs.Find("textarea").Change("Whole team sync");
+        InDialog("textarea").Change("Whole team sync");
         Dialogs.FindAll("button").First(b => b.TextContent.Contains("Save")).Click();
-        cut.WaitForAssertion(() => Assert.Contains("Whole team sync", cut.Find("tbody").TextContent), TimeSpan.FromSeconds(10));
+        cut.WaitForAssertion(() => Assert.Contains("Whole team sync", cut.Find("tbody").TextContent), Wait);
         Assert.Equal("Whole team sync", (await StoredAgenda("Weekly")).Description);
 
         cut.FindAll("tbody i").First(i => i.TextContent == "close").Click();
-        cut.WaitForAssertion(() => Assert.Contains("[0]", cut.Markup), TimeSpan.FromSeconds(10));
+        cut.WaitForAssertion(() => Assert.Contains("[0]", cut.Markup), Wait);
         Assert.DoesNotContain("Whole team sync", cut.Markup);
         Assert.Null(await StoredAgenda("Weekly"));
     }

@@ -8,6 +8,7 @@ using Microsoft.Kiota.Abstractions.Authentication;
 using Radzen;
 using Radzen.Blazor;
 using ZenleRen365.Shared;
+using Xunit;
 
 namespace ZenleRen.Tests;
 
@@ -25,6 +26,7 @@ public abstract class ComponentTestBase : BunitContext
         Services.AddScoped<ZenleRenUser>();
         Services.AddScoped<ActivityLogService>();
         Services.AddScoped<AppConfiguration>();
+        Services.AddScoped<ZenleRenActionItems>();
         Services.AddSingleton(new HttpClient());
         Services.AddSingleton(_ => StartGraphStandIn());
     }
@@ -51,6 +53,40 @@ public abstract class ComponentTestBase : BunitContext
     }
 
     /// <summary>
+    /// Waits up to ten seconds for a condition that Graph's state must come to meet.
+    /// </summary>
+    protected static async Task Eventually(Func<Task<bool>> condition)
+    {
+        for (var i = 0; i < 100 && !await condition(); i++)
+        {
+            await Task.Delay(100);
+        }
+        Assert.True(await condition());
+    }
+
+    /// <summary>
+    /// Adds a task to the first To Do list, due on the day given.
+    /// </summary>
+    protected async Task<TodoTask> AddTodoTask(string title, DateTime due, Importance importance = Importance.Normal)
+    {
+        var list = (await Graph.Me.Todo.Lists.GetAsync()).Value[0].Id;
+        return await Graph.Me.Todo.Lists[list].Tasks.PostAsync(new TodoTask
+        {
+            Title = title,
+            Importance = importance,
+            DueDateTime = new DateTimeTimeZone { DateTime = due.ToString("s"), TimeZone = "UTC" },
+        });
+    }
+
+    protected async Task<List<TodoTask>> TodoTasks()
+    {
+        var list = (await Graph.Me.Todo.Lists.GetAsync()).Value[0].Id;
+        var tasks = new List<TodoTask>();
+        await PageIterator<TodoTask, TodoTaskCollectionResponse>.CreatePageIterator(Graph, await Graph.Me.Todo.Lists[list].Tasks.GetAsync(), t => { tasks.Add(t); return true; }).IterateAsync();
+        return tasks;
+    }
+
+    /// <summary>
     /// The drive item at the path below the root, or null.
     /// </summary>
     protected async Task<DriveItem> DriveItemAt(params string[] path)
@@ -68,6 +104,13 @@ public abstract class ComponentTestBase : BunitContext
     }
 
     protected IRenderedComponent<RadzenDialog> Dialogs { get; private set; }
+
+    protected static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    /// <summary>
+    /// The element of the open dialog, once the dialog has rendered it.
+    /// </summary>
+    protected AngleSharp.Dom.IElement InDialog(string selector) => Dialogs.WaitForElement(selector, Wait);
 
     /// <summary>
     /// Renders the component under the Radzen dialog host, as the layout holds it.

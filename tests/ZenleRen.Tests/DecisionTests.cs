@@ -16,7 +16,7 @@ public class DecisionTests : ComponentTestBase
         foreach (var (label, status) in new[] { ("Agreed", "Agreed"), ("Pending", "Pending"), ("Rejected", "Rejected"), ("New", "New") })
         {
             card.FindAll("i").First(i => i.TextContent == "add").Click();
-            Dialogs.Find("input[name=Title]").Change("Decide " + label);
+            InDialog("input[name=Title]").Change("Decide " + label);
             Dialogs.FindAll(".rz-radio-btn").First(r => r.TextContent.Contains(label)).Click();
             Dialogs.Find("form").Submit();
             Assert.Equal(status, meeting.Decisions.Last().Status.ToString());
@@ -35,7 +35,7 @@ public class DecisionTests : ComponentTestBase
         var card = RenderWithDialogs<MeetingDecisionsCard>(p => p.Add(c => c.runningMeeting, meeting));
 
         card.Find("span[style^='cursor:pointer']").Click();
-        Dialogs.Find("input[name=Title]").Change("New title");
+        InDialog("input[name=Title]").Change("New title");
         Dialogs.FindAll(".rz-radio-btn").First(r => r.TextContent.Contains("Agreed")).Click();
         Dialogs.Find("form").Submit();
 
