@@ -79,4 +79,124 @@ public class ActionItemsTests : ComponentTestBase
         await cut.InvokeAsync(() => grid.Instance.GoToPage(1, true));
         cut.WaitForAssertion(() => Assert.Contains("Brand new", Titles()), Wait);
     }
+
+    private void MakeWeeklyRecurrence()
+    {
+        Dialogs.FindAll("button").First(b => b.TextContent.Contains("MakeRecurring")).Click();
+        var pattern = Dialogs.WaitForElement(".rz-checkbox-list, .rz-checkbox-list-horizontal, .rz-checkbox-list-vertical", Wait);
+        Dialogs.FindComponent<ZenleRen.Components.RecurrencePattern>().FindAll("button").First(b => b.TextContent.Contains("Save")).Click();
+        Dialogs.WaitForAssertion(() => Assert.Empty(Dialogs.FindComponents<ZenleRen.Components.RecurrencePattern>()), Wait);
+    }
+
+    [Fact]
+    public async Task AddActionItemCreatesATodoTaskWithItsRecurrence()
+    {
+        var result = OpenDialog<AddActionItem>();
+        InDialog("form").Submit();
+        Assert.False(result.IsCompleted);
+
+        InDialog("input[name=Title]").Change("Write the report");
+        Dialogs.Find("button[aria-label='Rate 3']").Click();
+        Dialogs.Find("input[type=date]").Change("2099-03-04");
+        await Dialogs.InvokeAsync(() => Dialogs.FindComponent<RadzenHtmlEditor>().Instance.ValueChanged.InvokeAsync("<p><b>Details</b></p>"));
+        MakeWeeklyRecurrence();
+        Dialogs.Find("form").Submit();
+
+        var model = (ZenleRenTask)await result.WaitAsync(Wait);
+        var task = (await TodoTasks()).Single(t => t.Id == model.id);
+        Assert.Equal(("Write the report", Importance.High), (task.Title, task.Importance));
+        Assert.Equal("<p><b>Details</b></p>", task.Body?.Content);
+        Assert.StartsWith("2099-03-04", task.DueDateTime.DateTime);
+        Assert.Equal(RecurrencePatternType.Weekly, task.Recurrence.Pattern.Type);
+    }
+
+    [Fact]
+    public async Task EditActionItemSavesTitleImportanceDueDateAndRecurrence()
+    {
+        var items = new ZenleRenActionItems();
+        await items.LoadItemsAsync(Graph);
+        var result = OpenDialog<EditActionItem>(new Dictionary<string, object> { { "model", items.ActionItems.Single(t => t.id == "task-04") } });
+
+        MakeWeeklyRecurrence();
+        InDialog("input[name=Title]").Change("Task four");
+        Dialogs.Find("button[aria-label='Rate 1']").Click();
+        Dialogs.Find("input[type=date]").Change("2099-05-06");
+        Dialogs.Find("form").Submit();
+        await result.WaitAsync(Wait);
+
+        var task = (await TodoTasks()).Single(t => t.Id == "task-04");
+        Assert.Equal(("Task four", Importance.Low), (task.Title, task.Importance));
+        Assert.StartsWith("2099-05-06", task.DueDateTime.DateTime);
+        Assert.Equal(RecurrencePatternType.Weekly, task.Recurrence.Pattern.Type);
+        Assert.Null(task.Recurrence.Range.StartDate);
+    }
+
+    [Fact]
+    public async Task ActionItemsPickerTogglesAddsAndSavesTheMeetingsTasks()
+    {
+        Services.GetRequiredService<AppConfiguration>().AddActionItemsToMeetingAutomatically = true;
+        var meeting = new ZenleRenMeeting();
+        var changes = 0;
+        meeting.OnChange += () => changes++;
+        var result = OpenDialog<ActionItemsPicker>(new Dictionary<string, object> { { "runningMeeting", meeting } });
+        IElement Row(string title) => Dialogs.FindAll(".row.d-flex").First(r => r.TextContent.Contains(title));
+        Dialogs.WaitForAssertion(() => Assert.Equal(9, Dialogs.FindAll(".row.d-flex").Count), Wait);
+
+        Row("Task 01").QuerySelector("button")!.Click();
+        Dialogs.WaitForAssertion(() => Assert.Contains("Selected", Row("Task 01").TextContent), Wait);
+        Assert.Equal("task-01", Assert.Single(meeting.ActionItems).id);
+        Row("Task 01").QuerySelector("button")!.Click();
+        Dialogs.WaitForAssertion(() => Assert.Empty(meeting.ActionItems), Wait);
+
+        Dialogs.FindAll("button").First(b => b.TextContent == "New").Click();
+        InDialog("input[name=Title]").Change("Follow up");
+        Dialogs.Find("form").Submit();
+        Dialogs.WaitForAssertion(() => Assert.Contains("Follow up", Row("Follow up").TextContent), Wait);
+        Assert.Equal("Follow up", Assert.Single(meeting.ActionItems).title);
+        Assert.Contains(await TodoTasks(), t => t.Id == meeting.ActionItems[0].id);
+
+        Dialogs.FindAll("button").First(b => b.TextContent == "Save").Click();
+        Assert.Null(await result.WaitAsync(Wait));
+        Assert.Equal(1, changes);
+    }
+
+    [Fact]
+    public void MeetingActionItemsCardShowsTheMeetingsTasks()
+    {
+        var meeting = new ZenleRenMeeting();
+        meeting.ActionItems.Add(new ZenleRenTask { id = "task-01", title = "Open one" });
+        meeting.ActionItems.Add(new ZenleRenTask { id = "task-10", title = "Done one", Completed = true });
+        var cut = RenderWithDialogs<MeetingActionItemsCard>(p => p.Add(c => c.runningMeeting, meeting));
+
+        Assert.Equal("text-decoration:overline; cursor:pointer", cut.FindAll("p").Single(p => p.TextContent == "Done one").GetAttribute("style"));
+        Assert.Equal("cursor:pointer", cut.FindAll("p").Single(p => p.TextContent == "Open one").GetAttribute("style"));
+
+        cut.FindAll("p")[0].Click();
+        Assert.Equal("Open one", InDialog("input[name=Title]").GetAttribute("value"));
+        Dialogs.FindAll("button").First(b => b.TextContent == "Cancel").Click();
+
+        cut.FindAll("i").First(i => i.TextContent == "add").Click();
+        Dialogs.WaitForAssertion(() => Assert.Single(Dialogs.FindComponents<ActionItemsPicker>()), Wait);
+
+        var guest = Render<MeetingActionItemsCard>(p => p.Add(c => c.runningMeeting, meeting).Add(c => c.GuestMode, true));
+        Assert.DoesNotContain(guest.FindAll("i"), i => i.TextContent == "add");
+    }
+
+    [Fact]
+    public void ProjectsCardLinksTenPlansAcrossPagesAndMarksTheRest()
+    {
+        var cut = Render<ProjectsCard>(p => p.Add(c => c._graph, Graph));
+        cut.WaitForAssertion(() => Assert.Equal(11, cut.FindAll("a").Count), Wait);
+
+        Assert.Equal(Enumerable.Range(1, 10).Select(i => $"/project/plan-{i:00}"), cut.FindAll("a").Take(10).Select(a => a.GetAttribute("href")));
+        Assert.Equal("...", cut.Find("a[href='/projects']").TextContent);
+        cut.Find("i").Click();
+        Assert.EndsWith("/projects", Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public void ActionItemDetailsRendersItsHeading()
+    {
+        Assert.Equal("ActionItemDetails", Render<ActionItemDetails>().Find("h3").TextContent);
+    }
 }

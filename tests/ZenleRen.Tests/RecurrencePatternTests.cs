@@ -50,7 +50,7 @@ public class RecurrencePatternTests : ComponentTestBase
         }
         dialog.FindAll("button").First(b => b.TextContent.Contains("Save")).Click();
 
-        var recurrence = (ZenleRenRecurrance)await result;
+        var recurrence = (ZenleRenRecurrance)await result.WaitAsync(Wait);
         var pattern = recurrence.Recurrance;
         var range = recurrence.RecurrenceRange;
         Assert.Equal(new Microsoft.Kiota.Abstractions.Date(2026, 3, 2), range.StartDate);
@@ -86,6 +86,6 @@ public class RecurrencePatternTests : ComponentTestBase
     {
         var result = OpenPattern();
         Dialogs.FindComponent<ZenleRen.Components.RecurrencePattern>().FindAll("button").First(b => b.TextContent.Contains("Cancel")).Click();
-        Assert.Null(await result);
+        Assert.Null(await result.WaitAsync(Wait));
     }
 }
