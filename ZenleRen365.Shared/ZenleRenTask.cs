@@ -23,6 +23,15 @@ namespace ZenleRen365.Shared
         {
         }
 
+        public ZenleRenTask(PlannerTask task)
+        {
+            id = task.Id;
+            title = task.Title;
+            Completed = task.PercentComplete == 100;
+            dueDateTime = task.DueDateTime?.UtcDateTime ?? DateTime.MinValue;
+            createdDateTime = task.CreatedDateTime?.UtcDateTime ?? DateTime.MinValue;
+        }
+
         public async Task CompleteTaskAsync(GraphServiceClient _graph)
         {
             await SetStatusAsync(_graph, Microsoft.Graph.Models.TaskStatus.Completed);

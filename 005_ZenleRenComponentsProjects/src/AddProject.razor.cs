@@ -7,11 +7,13 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Radzen;
 using Radzen.Blazor;
-using User = Microsoft.Graph.User;
+using User = Microsoft.Graph.Models.User;
+using Group = Microsoft.Graph.Models.Group;
 using Task = System.Threading.Tasks.Task;
 
 namespace ZenleRen.Components.Projects
@@ -61,7 +63,7 @@ namespace ZenleRen.Components.Projects
         /// </summary>
         private async Task LoadData()
         {
-            var grps = await _graph.Me.JoinedTeams.Request().GetAsync();
+            var grps = (await _graph.Me.JoinedTeams.GetAsync()).Value;
             groups = new List<Team>();
             int count = 0;
             foreach (var grp in grps)
@@ -82,7 +84,7 @@ namespace ZenleRen.Components.Projects
         /// async void because it is wired as the form's Submit callback; an exception here is not
         /// awaited by the caller, and ready stays false, leaving the progress bar shown.
         /// </summary>
-        async void OnSubmit(Microsoft.Graph.Group model)
+        async void OnSubmit(Microsoft.Graph.Models.Group model)
         {
             // Shows the progress bar while the several Graph calls below run.
             ready = false;
@@ -92,14 +94,13 @@ namespace ZenleRen.Components.Projects
             // becomes owner, and First throws if none matches.
             newPlan.Owner = groups.Where(a => a.DisplayName == GroupId).First().Id;
             newPlan.Title = model.DisplayName;
-            var thisPlan = await _graph.Planner.Plans.Request().AddAsync(newPlan);
+            var thisPlan = await _graph.Planner.Plans.PostAsync(newPlan);
             _SysLogger.LogDebug("Created Planner Plan with Id " + thisPlan.Id);
-            User myId = await _graph.Me.Request().GetAsync();
+            User myId = await _graph.Me.GetAsync();
             // Plan details are read first only to get their ETag, which the update below requires
             // in If-Match.
             PlannerPlanDetails toBeUpdated = await _graph.Planner.Plans[thisPlan.Id]
                 .Details
-                .Request()
                 .GetAsync();
             // A fresh object carries only SharedWith, so the PATCH changes just that property.
             PlannerPlanDetails updateedDeets = new PlannerPlanDetails();
@@ -110,9 +111,7 @@ namespace ZenleRen.Components.Projects
 
             await _graph.Planner.Plans[thisPlan.Id]
                 .Details
-                .Request()
-                .Header("If-Match", toBeUpdated.GetEtag())
-                .UpdateAsync(updateedDeets);
+                .PatchAsync(updateedDeets, request => request.Headers.Add("If-Match", toBeUpdated.AdditionalData["@odata.etag"].ToString()));
             PlannerBucket planb = new PlannerBucket();
             planb.Name = "To do";
             planb.PlanId = thisPlan.Id;
@@ -120,7 +119,7 @@ namespace ZenleRen.Components.Projects
             // bucket.
             planb.OrderHint = " !";
 
-            await _graph.Planner.Buckets.Request().AddAsync(planb);
+            await _graph.Planner.Buckets.PostAsync(planb);
 
             ready = true;
             // Returns the created plan to whoever opened this dialog.

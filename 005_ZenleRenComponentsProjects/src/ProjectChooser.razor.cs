@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Radzen;
@@ -44,9 +45,9 @@ namespace ZenleRen.Components.Projects
 
         protected override async Task OnInitializedAsync()
         {
-            var allPlans = await _graph.Me.Planner.Plans.Request().GetAsync();
+            var allPlans = await _graph.Me.Planner.Plans.GetAsync();
 
-            ProjectsList = allPlans;
+            ProjectsList = allPlans.Value;
 
 
         }
@@ -65,9 +66,9 @@ namespace ZenleRen.Components.Projects
 
                 List<PlannerTask> tasks = new List<PlannerTask>();
 
-                var tasksPageOne = await _graph.Planner.Plans[chosenPlan.Id].Tasks.Request().GetAsync();
+                var tasksPageOne = await _graph.Planner.Plans[chosenPlan.Id].Tasks.GetAsync();
                 // Create an iterator to maintain state between requests
-                var pageIterator = PageIterator<PlannerTask>
+                var pageIterator = PageIterator<PlannerTask, PlannerTaskCollectionResponse>
                     .CreatePageIterator(
                         _graph,
                         tasksPageOne,
@@ -116,8 +117,8 @@ namespace ZenleRen.Components.Projects
         async Task NewClicked()
         {
           await dialogService.OpenAsync<Projects.AddProject>(Loc["CreateNewProject"], new Dictionary<string, object>());
-            var m = await _graph.Me.Planner.Plans.Request().GetAsync();
-            ProjectsList =m;
+            var m = await _graph.Me.Planner.Plans.GetAsync();
+            ProjectsList =m.Value;
             
         }
 

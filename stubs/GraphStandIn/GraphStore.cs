@@ -533,6 +533,14 @@ namespace GraphStandIn
             }
         }
 
+        public List<JsonObject> PlanBuckets(string id)
+        {
+            lock (_lock)
+            {
+                return Plan(id)["buckets"]!.AsArray().Select(b => b!.AsObject()).ToList();
+            }
+        }
+
         public JsonObject AddBucket(JsonObject body)
         {
             lock (_lock)

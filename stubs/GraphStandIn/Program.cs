@@ -115,6 +115,7 @@ namespace GraphStandIn
                 return Results.NoContent();
             });
             Send(v1.MapPost, "/planner/buckets", (ctx, body) => Json(store.AddBucket(body), 201));
+            Get("/planner/plans/{id}/buckets", ctx => Page(ctx, store.PlanBuckets(Route(ctx, "id"))));
             Get("/me/joinedTeams", ctx => Page(ctx, store.Teams));
 
             v1.MapFallback((HttpContext ctx) => Results.Json(new JsonObject

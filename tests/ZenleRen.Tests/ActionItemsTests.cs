@@ -34,7 +34,7 @@ public class ActionItemsTests : ComponentTestBase
         items[0].Click();
         Assert.Equal("Task 08", InDialog("input[name=Title]").GetAttribute("value"));
         cut.Find("i").Click();
-        Assert.EndsWith("/actionitems", Services.GetRequiredService<NavigationManager>().Uri);
+        cut.WaitForAssertion(() => Assert.EndsWith("/actionitems", Services.GetRequiredService<NavigationManager>().Uri), Wait);
     }
 
     [Fact]
@@ -183,15 +183,20 @@ public class ActionItemsTests : ComponentTestBase
     }
 
     [Fact]
-    public void ProjectsCardLinksTenPlansAcrossPagesAndMarksTheRest()
+    public async Task ProjectsCardLinksTenPlansAcrossPagesAndMarksTheRest()
     {
+        var added = new List<string>();
+        for (var i = 5; i <= 12; i++)
+        {
+            added.Add((await Graph.Planner.Plans.PostAsync(new PlannerPlan { Title = $"Plan {i:00}", Owner = "team-01" })).Id);
+        }
         var cut = Render<ProjectsCard>(p => p.Add(c => c._graph, Graph));
         cut.WaitForAssertion(() => Assert.Equal(11, cut.FindAll("a").Count), Wait);
 
-        Assert.Equal(Enumerable.Range(1, 10).Select(i => $"/project/plan-{i:00}"), cut.FindAll("a").Take(10).Select(a => a.GetAttribute("href")));
+        Assert.Equal(Enumerable.Range(1, 4).Select(i => $"plan-{i:00}").Concat(added.Take(6)).Select(id => "/project/" + id), cut.FindAll("a").Take(10).Select(a => a.GetAttribute("href")));
         Assert.Equal("...", cut.Find("a[href='/projects']").TextContent);
         cut.Find("i").Click();
-        Assert.EndsWith("/projects", Services.GetRequiredService<NavigationManager>().Uri);
+        cut.WaitForAssertion(() => Assert.EndsWith("/projects", Services.GetRequiredService<NavigationManager>().Uri), Wait);
     }
 
     [Fact]
