@@ -100,7 +100,7 @@ namespace ZenleRen.Components.Schedule
             _SysLogger.LogDebug("Done");
 
 
-            runningMeeting.Attendees.Add(new ZenleRen365.Shared.MeetingAttendee
+            runningMeeting.Attendees.Add(new MeetingAttendee
             {
                 Email = model.Email
             });

@@ -105,7 +105,7 @@ public class EditAppointmentPage : ComponentBase{
             // Name given to the text box it checks.
             form.OpenComponent<RadzenRequiredValidator>(19);
             form.AddAttribute(20, "Text", (string)Loc["MeetingTitleRequired"]);
-            form.AddAttribute(21, "Component", "Text");
+            form.AddAttribute(21, "Component", "Title");
             form.CloseComponent();
             form.CloseElement();
             form.CloseElement();

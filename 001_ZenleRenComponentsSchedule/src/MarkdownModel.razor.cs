@@ -2,6 +2,7 @@ using System;
 using Markdig;
 using Ganss.Xss;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 
 namespace ZenleRen.Components.Schedule;
 
@@ -26,6 +27,11 @@ public class MarkdownModel : ComponentBase{
     }
  
     public MarkupString HtmlContent { get; private set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.AddContent(0, HtmlContent);
+    }
  
     private MarkupString ConvertStringToMarkupString(String? value)
     {

@@ -261,7 +261,7 @@ public class MeetingAgendaCard : ComponentBase
     {
         // Navigation is hidden unless the meeting is in progress, and it is always hidden for
         // guests.
-        if (runningMeeting!.Status != MeetingStatus.InProgress || GuestMode)
+        if (runningMeeting!.Status != MeetingStatus.Running || GuestMode)
         {
             return;
         }

@@ -131,7 +131,7 @@ public partial class MeetingTimer : ComponentBase
                 minutes = (now.Minute * minorStep) + (now.Second * 12 / 3600.0);
                 seconds = now.Second * minorStep;
                 // Seconds are added to the displayed time only while the meeting is playing.
-                if (runningMeeting.Status == MeetingStatus.Playing)
+                if (runningMeeting.Status == MeetingStatus.Running)
                 {
                     runningMeeting.RemainingTime = timeTook.ToString(@"hh\:mm\:ss");
 
@@ -157,7 +157,7 @@ public partial class MeetingTimer : ComponentBase
         // starting another countdown timer.
         if (oldStatus != runningMeeting.Status)
         {
-            if (runningMeeting.Status == MeetingStatus.Playing)
+            if (runningMeeting.Status == MeetingStatus.Running)
             {
                 playing = true;
                 // The previous countdown is not disposed here before a new one replaces it.
@@ -208,7 +208,7 @@ public partial class MeetingTimer : ComponentBase
             runningMeeting.CurrentAgendaItem = 1;
             if (runningMeeting.MeetingAgenda != null)
             {
-                runningMeeting.MeetingAgenda[0].status = AgendaItemStatus.InProgress;
+                runningMeeting.MeetingAgenda[0].status = AgendaItemStatus.running;
             }
         }
         if (runningMeeting.Status == MeetingStatus.Paused && GuestMode)
@@ -216,7 +216,7 @@ public partial class MeetingTimer : ComponentBase
             paused = !paused;
             Started.InvokeAsync(DateTime.Now.ToLocalTime());
         }
-        runningMeeting.Status = MeetingStatus.Playing;
+        runningMeeting.Status = MeetingStatus.Running;
         paused = false;
     }
 
@@ -234,7 +234,7 @@ public partial class MeetingTimer : ComponentBase
         }
         else
         {
-            oldStatus = MeetingStatus.Playing;
+            oldStatus = MeetingStatus.Running;
             Started.InvokeAsync(DateTime.Now.ToLocalTime());
             countdown = new System.Timers.Timer(1000);
             countdown.Elapsed += cdtick;
@@ -257,13 +257,13 @@ public partial class MeetingTimer : ComponentBase
             }
             catch
             {
-                runningMeeting.Status = MeetingStatus.None;
+                runningMeeting.Status = MeetingStatus.NotStarted;
             }
         }
         else
         {
             runningMeeting.ActualEnd = DateTime.Now;
-            runningMeeting.Status = MeetingStatus.Done;
+            runningMeeting.Status = MeetingStatus.Ended;
             calculateRemainingtime();
             playing = false;
             Ended.InvokeAsync(timeTook);
@@ -273,7 +273,7 @@ public partial class MeetingTimer : ComponentBase
             }
             catch
             {
-                runningMeeting.Status = MeetingStatus.None;
+                runningMeeting.Status = MeetingStatus.NotStarted;
             }
             clickreset = true;
         }
@@ -298,18 +298,18 @@ public partial class MeetingTimer : ComponentBase
     private void calculateRemainingtime()
     {
         _SysLogger.LogDebug($"Calculating with status {runningMeeting.Status}");
-        if ((runningMeeting.Status == MeetingStatus.Paused) || (runningMeeting.Status == MeetingStatus.Done))
+        if ((runningMeeting.Status == MeetingStatus.Paused) || (runningMeeting.Status == MeetingStatus.Ended))
         {
             // Paused or Done: timeTook is the planned end minus the actual start.
             timeTook = runningMeeting.EndDate - runningMeeting.ActualStart;
         }
-        if (runningMeeting.Status == MeetingStatus.Playing)
+        if (runningMeeting.Status == MeetingStatus.Running)
         {
             // Playing: timeTook is now minus the planned end, so it is positive only after an
             // overrun, which the markup shows in red.
             timeTook = DateTime.Now - runningMeeting.EndDate;
         }
-        if (runningMeeting.Status == MeetingStatus.Playing)
+        if (runningMeeting.Status == MeetingStatus.Running)
         {
             // The "hh" format drops whole days and the custom format has no sign, so a span of
             // -00:05:00 also prints as 00:05:00.

@@ -84,7 +84,7 @@ namespace ZenleRen.Components.Schedule
 
         }
 
-        private async Task RemoveAttendee(ZenleRen365.Shared.MeetingAttendee thisAttendee)
+        private async Task RemoveAttendee(MeetingAttendee thisAttendee)
         {
             bool? dialogResult;
             // The confirmation dialog is shown only when the meeting's end is at or before the
@@ -248,7 +248,7 @@ namespace ZenleRen.Components.Schedule
             builder.CloseElement();
 
             // one row per attendee
-            foreach (ZenleRen365.Shared.MeetingAttendee participant in runningMeeting.Attendees)
+            foreach (MeetingAttendee participant in runningMeeting.Attendees)
             {
                 builder.OpenElement(28, "div");
                 builder.AddAttribute(29, "class", "row");
