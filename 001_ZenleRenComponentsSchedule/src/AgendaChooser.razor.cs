@@ -15,7 +15,7 @@ namespace ZenleRen.Components.Schedule
     /// Dialog that lists stored agenda names, sets the picked one on RunningMeeting on save, or
     /// opens AddAgenda to create a new one.
     /// </summary>
-    public class AgendaChooser : ComponentBase
+    public class AgendaChooser : ComponentBase, IDisposable
     {
         [Parameter]
         public IMeeting RunningMeeting { get; set; }

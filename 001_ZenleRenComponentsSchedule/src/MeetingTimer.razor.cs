@@ -8,7 +8,7 @@ using Microsoft.Extensions.Logging;
 using Timer = System.Threading.Timer;
 
 namespace ZenleRen.Components.Schedule;
-public partial class MeetingTimer : ComponentBase
+public partial class MeetingTimer : ComponentBase, IDisposable
 {
     /// <summary>
     ///  The time which the meeting started.
@@ -181,7 +181,7 @@ public partial class MeetingTimer : ComponentBase
     public void Dispose()
     {
         Clocktimer.Dispose();
-        countdown.Dispose();
+        countdown?.Dispose();
     }
 
     private void ExpandCard()
@@ -244,7 +244,7 @@ public partial class MeetingTimer : ComponentBase
 
     private void clickReset()
     {
-        // The first stop click marks the meeting Done and stamps ActualEnd; a second click only
+        // The first stop click marks the meeting Ended and stamps ActualEnd; a second click only
         // raises Ended again and disposes the countdown.
         if (clickreset)
         {
@@ -252,7 +252,7 @@ public partial class MeetingTimer : ComponentBase
             playing = false;
             try
             {
-                // If disposing throws, the meeting status falls back to None.
+                // If disposing throws, the meeting status falls back to NotStarted.
                 countdown.Dispose();
             }
             catch
@@ -291,7 +291,7 @@ public partial class MeetingTimer : ComponentBase
 
             MeetingClick.InvokeAsync(timeTook);
 
-            StateHasChanged();
+            InvokeAsync(StateHasChanged);
         }
     }
 
@@ -300,12 +300,12 @@ public partial class MeetingTimer : ComponentBase
         _SysLogger.LogDebug($"Calculating with status {runningMeeting.Status}");
         if ((runningMeeting.Status == MeetingStatus.Paused) || (runningMeeting.Status == MeetingStatus.Ended))
         {
-            // Paused or Done: timeTook is the planned end minus the actual start.
+            // Paused or Ended: timeTook is the planned end minus the actual start.
             timeTook = runningMeeting.EndDate - runningMeeting.ActualStart;
         }
         if (runningMeeting.Status == MeetingStatus.Running)
         {
-            // Playing: timeTook is now minus the planned end, so it is positive only after an
+            // Running: timeTook is now minus the planned end, so it is positive only after an
             // overrun, which the markup shows in red.
             timeTook = DateTime.Now - runningMeeting.EndDate;
         }

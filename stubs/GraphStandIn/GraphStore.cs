@@ -121,6 +121,7 @@ namespace GraphStandIn
                 item["organizer"] = new JsonObject { ["emailAddress"] = new JsonObject { ["name"] = Text(User["displayName"]), ["address"] = Text(User["mail"]) ?? Text(User["userPrincipalName"]) } };
                 item["body"] ??= new JsonObject { ["contentType"] = "html", ["content"] = "" };
                 item["attendees"] ??= new JsonArray();
+                item["location"] ??= new JsonObject { ["displayName"] = "" };
                 NormaliseEvent(item);
                 _events.Add(item);
                 return item;

@@ -27,6 +27,7 @@ public abstract class ComponentTestBase : BunitContext
         Services.AddScoped<ActivityLogService>();
         Services.AddScoped<AppConfiguration>();
         Services.AddScoped<ZenleRenActionItems>();
+        Services.AddSingleton<Ganss.Xss.IHtmlSanitizer, Ganss.Xss.HtmlSanitizer>();
         Services.AddSingleton(new HttpClient());
         Services.AddSingleton(_ => StartGraphStandIn());
     }
@@ -63,6 +64,19 @@ public abstract class ComponentTestBase : BunitContext
         }
         Assert.True(await condition());
     }
+
+    /// <summary>
+    /// Adds an event to the calendar with the attendees given.
+    /// </summary>
+    protected Task<Event> AddEvent(string subject, DateTime start, params string[] attendees) =>
+        Graph.Me.Calendar.Events.PostAsync(new Event
+        {
+            Subject = subject,
+            Start = new DateTimeTimeZone { DateTime = start.ToUniversalTime().ToString("s"), TimeZone = "UTC" },
+            End = new DateTimeTimeZone { DateTime = start.ToUniversalTime().AddHours(1).ToString("s"), TimeZone = "UTC" },
+            Body = new ItemBody { ContentType = BodyType.Html, Content = "<p>Agenda: budget</p>" },
+            Attendees = attendees.Select(a => new Attendee { EmailAddress = new EmailAddress { Address = a, Name = a.Split('@')[0] }, Type = AttendeeType.Required }).ToList(),
+        });
 
     /// <summary>
     /// Adds a task to the first To Do list, due on the day given.
