@@ -10,6 +10,10 @@ using Radzen.Blazor;
 using ZenleRen365.Shared;
 using Xunit;
 
+// Each test starts its own Graph stand-in and renders against it; run one at a time so that
+// timing-dependent renders are not starved of the machine's two cores.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ZenleRen.Tests;
 
 /// <summary>
@@ -44,7 +48,20 @@ public abstract class ComponentTestBase : BunitContext
     {
         _graphStandIn = GraphStandInApp.Create(new[] { "--urls", "http://127.0.0.1:0", "--GraphData", Path.Combine(AppContext.BaseDirectory, "graphdata.tests.json"), "--PageSize", "5" });
         _graphStandIn.StartAsync().GetAwaiter().GetResult();
-        return new GraphServiceClient(new HttpClient(), new AnonymousAuthenticationProvider(), _graphStandIn.Urls.First() + "/v1.0");
+        return new GraphServiceClient(new HttpClient(new NetworkLatency { InnerHandler = new HttpClientHandler() }), new AnonymousAuthenticationProvider(), _graphStandIn.Urls.First() + "/v1.0");
+    }
+
+    /// <summary>
+    /// Graph is a remote service: its answers never arrive before a component's first render, as
+    /// the stand-in's on loopback could.
+    /// </summary>
+    private class NetworkLatency : DelegatingHandler
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            await Task.Delay(20, cancellationToken);
+            return await base.SendAsync(request, cancellationToken);
+        }
     }
 
     protected override void Dispose(bool disposing)

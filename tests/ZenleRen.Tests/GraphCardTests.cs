@@ -12,9 +12,7 @@ public class GraphCardTests : ComponentTestBase
     public void MyTeamCardLinksTenTeamsAcrossPagesAndMarksTheRest()
     {
         var cut = Render<MyTeamCard>(p => p.Add(c => c._graph, Graph));
-        cut.WaitForAssertion(() => Assert.Equal(10, cut.FindComponents<RadzenLink>().Count), Wait);
-
-        Assert.Equal(Enumerable.Range(1, 10).Select(i => $"/team/team-{i:00}"), cut.FindAll("a").Take(10).Select(a => a.GetAttribute("href")));
+        cut.WaitForAssertion(() => Assert.Equal(Enumerable.Range(1, 10).Select(i => $"/team/team-{i:00}"), cut.FindAll("a").Take(10).Select(a => a.GetAttribute("href"))), Wait);
         Assert.Equal("...", cut.Find("a[href='/teams']").TextContent);
         Assert.Equal(12, cut.Instance.teams.Count);
     }

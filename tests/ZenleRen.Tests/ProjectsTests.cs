@@ -18,7 +18,7 @@ public class ProjectsTests : ComponentTestBase
     private void ClickInDialog(string text) => Dialogs.FindAll("button").Last(b => b.TextContent.Trim() == text).Click();
 
     [Fact]
-    public void MeetingProjectCardChoosesOpensAndCollapses()
+    public async Task MeetingProjectCardChoosesOpensAndCollapses()
     {
         var meeting = new ZenleRenMeeting();
         var cut = RenderWithDialogs<MeetingProjectCard>(p => p.Add(c => c.runningMeeting, meeting));
@@ -30,12 +30,12 @@ public class ProjectsTests : ComponentTestBase
         ClickInDialog("Save");
         cut.WaitForAssertion(() => Assert.Equal("Plan 02", cut.Find("p").TextContent), Wait);
 
-        cut.Find("p").Click();
+        await cut.Find("p").ClickAsync(new());
         Assert.Equal(new object[] { "/Project/plan-02", "_blank" }, JSInterop.VerifyInvoke("open").Arguments);
 
-        cut.FindAll("i").First(i => i.TextContent == "expand_more").Click();
+        await cut.FindAll("i").First(i => i.TextContent == "expand_more").ClickAsync(new());
         Assert.Empty(cut.FindAll("p"));
-        cut.FindAll("i").First(i => i.TextContent == "expand_less").Click();
+        await cut.FindAll("i").First(i => i.TextContent == "expand_less").ClickAsync(new());
         Assert.Equal("Plan 02", cut.Find("p").TextContent);
 
         var guest = Render<MeetingProjectCard>(p => p.Add(c => c.runningMeeting, meeting).Add(c => c.GuestMode, true));

@@ -23,17 +23,17 @@ public class ScheduleTests : ComponentTestBase
         var cut = RenderWithDialogs<MainSchedule>(p => p.Add(c => c._graph, Graph).Add(c => c.dialogService, DialogService));
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".rz-event").Count), Wait);
 
+        cut.WaitForAssertion(() => Assert.Null(cut.Find(".rz-event-content[title='Team sync']").GetAttribute("style")), Wait);
         Assert.Equal("background: purple", cut.Find(".rz-event-content[title='Client call']").GetAttribute("style"));
-        Assert.Null(cut.Find(".rz-event-content[title='Team sync']").GetAttribute("style"));
 
-        cut.FindAll(".rz-slot")[0].Click();
+        await cut.InvokeAsync(() => cut.FindAll(".rz-slot")[0].Click());
         InDialog("input#title").Change("Planning");
         Assert.StartsWith(today.AddHours(8).ToString("yyyy-MM-ddTHH:mm"), Dialogs.Find("input#start").GetAttribute("value"));
         Dialogs.Find("form").Submit();
         cut.WaitForAssertion(() => Assert.Contains(cut.FindAll(".rz-event"), e => e.TextContent.Contains("Planning")), Wait);
         Assert.Contains((await new ScheduleFunctions().GetForwardEvents(Graph, today, today.AddDays(1))), e => e.Subject == "Planning");
 
-        cut.FindAll(".rz-event").Single(e => e.TextContent.Contains("Team sync")).Click();
+        await cut.InvokeAsync(() => cut.FindAll(".rz-event").Single(e => e.TextContent.Contains("Team sync")).Click());
         cut.WaitForAssertion(() => Assert.EndsWith($"/Meeting/{inside.Id}", Uri), Wait);
 
         // A whole day, as the month view selects it, starts the new meeting at 08:00.
@@ -51,13 +51,13 @@ public class ScheduleTests : ComponentTestBase
         var cut = RenderWithDialogs<ScheduleCard>(p => p.Add(c => c._graph, Graph).Add(c => c.DialogService, DialogService));
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".rz-event-content[title='Now']")), Wait);
 
-        cut.FindAll("i").First(i => i.TextContent == "add").Click();
+        await cut.InvokeAsync(() => cut.FindAll("i").First(i => i.TextContent == "add").Click());
         InDialog("input#title").Change("Added");
         Dialogs.Find("input#start").Change(DateTime.Now.AddMinutes(45).ToString("yyyy-MM-ddTHH:mm"));
         Dialogs.Find("form").Submit();
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".rz-event-content[title='Added']")), Wait);
 
-        cut.FindAll("i").First(i => i.TextContent == "event").Click();
+        await cut.InvokeAsync(() => cut.FindAll("i").First(i => i.TextContent == "event").Click());
         cut.WaitForAssertion(() => Assert.EndsWith("/Scheduler", Uri), Wait);
     }
 
