@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Graph.Drives.Item.Items.Item.CreateUploadSession;
 using Microsoft.Graph.Drives.Item.Items.Item;
-using Microsoft.Graph.Drives.Item.Items.Item.DriveItemItem;
 using Microsoft.Graph.Drives.Item.Items.Item.Children;
 using Microsoft.Graph.Drives.Item.Root;
 using Microsoft.Graph;

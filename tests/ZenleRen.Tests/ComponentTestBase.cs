@@ -31,6 +31,7 @@ public abstract class ComponentTestBase : BunitContext
         Services.AddScoped<ActivityLogService>();
         Services.AddScoped<AppConfiguration>();
         Services.AddScoped<ZenleRenActionItems>();
+        Services.AddScoped<ZenleRen.Components.IMeeting, ZenleRen.Components.ZenleRenMeeting>();
         Services.AddSingleton<Ganss.Xss.IHtmlSanitizer, Ganss.Xss.HtmlSanitizer>();
         Services.AddSingleton(new HttpClient());
         Services.AddSingleton(_ => StartGraphStandIn());
