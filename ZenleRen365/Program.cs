@@ -1,0 +1,35 @@
+using Ganss.Xss;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Graph;
+using Microsoft.Kiota.Abstractions.Authentication;
+using Radzen;
+using ZenleRen.Components;
+using ZenleRen365.Components;
+using ZenleRen365.Shared;
+
+var builder = WebApplication.CreateBuilder(args);
+
+builder.Services.AddRazorComponents().AddInteractiveServerComponents();
+builder.Services.AddRadzenComponents();
+builder.Services.AddLocalization();
+builder.Services.AddSingleton(new GraphServiceClient(new HttpClient(), new AnonymousAuthenticationProvider(), builder.Configuration["Graph:BaseUrl"]));
+builder.Services.AddScoped(_ => new HttpClient());
+builder.Services.AddSingleton<IHtmlSanitizer, HtmlSanitizer>();
+builder.Services.AddScoped<ZenleRenUser>();
+builder.Services.AddScoped<ActivityLogService>();
+builder.Services.AddScoped<AppConfiguration>();
+builder.Services.AddScoped<ZenleRenActionItems>();
+builder.Services.AddScoped<IMeeting, ZenleRenMeeting>();
+builder.Services.AddScoped<SignInStandIn.SignInStandIn>();
+builder.Services.AddScoped<AuthenticationStateProvider>(sp => sp.GetRequiredService<SignInStandIn.SignInStandIn>());
+builder.Services.AddAuthorizationCore();
+builder.Services.AddCascadingAuthenticationState();
+
+var app = builder.Build();
+
+app.UseStaticFiles();
+app.UseAntiforgery();
+app.MapStaticAssets();
+app.MapRazorComponents<App>().AddInteractiveServerRenderMode().AddAdditionalAssemblies(typeof(SignInStandIn.SignInStandIn).Assembly);
+
+app.Run();
