@@ -8,6 +8,8 @@ using ZenleRen365.Components;
 using ZenleRen365.Shared;
 
 var builder = WebApplication.CreateBuilder(args);
+// The app runs from its build: the libraries' and packages' static files are served from where they lie.
+builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddRadzenComponents();
@@ -27,7 +29,6 @@ builder.Services.AddCascadingAuthenticationState();
 
 var app = builder.Build();
 
-app.UseStaticFiles();
 app.UseAntiforgery();
 app.MapStaticAssets();
 app.MapRazorComponents<App>().AddInteractiveServerRenderMode().AddAdditionalAssemblies(typeof(SignInStandIn.SignInStandIn).Assembly);
