@@ -155,6 +155,15 @@ public abstract class ComponentTestBase : BunitContext
     }
 
     /// <summary>
+    /// Picks an option of a drop-down in the open dialogs.
+    /// </summary>
+    protected void Choose(string option)
+    {
+        Dialogs.WaitForAssertion(() => Assert.Contains(Dialogs.FindAll("li"), li => li.TextContent.Trim() == option), Wait);
+        Dialogs.FindAll("li").First(li => li.TextContent.Trim() == option).Click();
+    }
+
+    /// <summary>
     /// Opens a dialog as the components do; the task completes with what the dialog closes with.
     /// </summary>
     protected Task<dynamic> OpenDialog<TComponent>(Dictionary<string, object> parameters = null)

@@ -38,12 +38,6 @@ public class MeetingCardTests : ComponentTestBase
         return agenda;
     }
 
-    private void Choose(string option)
-    {
-        Dialogs.WaitForAssertion(() => Assert.Contains(Dialogs.FindAll("li"), li => li.TextContent.Trim() == option), Wait);
-        Dialogs.FindAll("li").First(li => li.TextContent.Trim() == option).Click();
-    }
-
     [Fact]
     public async Task MeetingAgendaCardStepsThroughTheAgendaWhileRunning()
     {
@@ -66,7 +60,7 @@ public class MeetingCardTests : ComponentTestBase
 
         await cut.FindAll("button").Single(b => b.TextContent == "<").ClickAsync(new());
         Assert.Equal((AgendaItemStatus.running, AgendaItemStatus.NotStarted), (meeting.MeetingAgenda[0].status, meeting.MeetingAgenda[1].status));
-        Assert.Empty(cut.FindAll("button").Where(b => b.TextContent == "<"));
+        Assert.DoesNotContain(cut.FindAll("button"), b => b.TextContent == "<");
 
         cut.FindAll("i").First(i => i.TextContent == "edit").Click();
         Dialogs.WaitForAssertion(() => Assert.Single(Dialogs.FindComponents<EditAgendaDialog>()), Wait);
@@ -100,7 +94,7 @@ public class MeetingCardTests : ComponentTestBase
         Assert.Equal(new[] { "Went well", "To improve" }, meeting.MeetingAgenda.Select(i => i.Title));
         Assert.True(changes > 0);
 
-        OpenDialog<AgendaChooser>(new Dictionary<string, object> { { "RunningMeeting", meeting } });
+        _ = OpenDialog<AgendaChooser>(new Dictionary<string, object> { { "RunningMeeting", meeting } });
         InDialog("li");
         Dialogs.FindAll("button").First(b => b.TextContent == "CreateNew").Click();
         InDialog("textarea");
@@ -158,7 +152,7 @@ public class MeetingCardTests : ComponentTestBase
         Assert.False(meeting.NotesMinimized);
 
         var guest = Render<MeetingNotesCard>(p => p.Add(c => c.runningMeeting, meeting).Add(c => c.GuestMode, true));
-        Assert.Empty(guest.FindAll("i").Where(i => i.TextContent == "chat"));
+        Assert.DoesNotContain(guest.FindAll("i"), i => i.TextContent == "chat");
     }
 
     [Fact]

@@ -9,12 +9,6 @@ namespace ZenleRen.Tests;
 
 public class ProjectsTests : ComponentTestBase
 {
-    private void Choose(string option)
-    {
-        Dialogs.WaitForAssertion(() => Assert.Contains(Dialogs.FindAll("li"), li => li.TextContent.Trim() == option), Wait);
-        Dialogs.FindAll("li").First(li => li.TextContent.Trim() == option).Click();
-    }
-
     private void ClickInDialog(string text) => Dialogs.FindAll("button").Last(b => b.TextContent.Trim() == text).Click();
 
     [Fact]
