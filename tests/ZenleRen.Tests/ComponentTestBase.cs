@@ -150,8 +150,19 @@ public abstract class ComponentTestBase : BunitContext
     protected IRenderedComponent<TComponent> RenderWithDialogs<TComponent>(Action<ComponentParameterCollectionBuilder<TComponent>> parameters = null)
         where TComponent : IComponent
     {
-        Dialogs = Render<RadzenDialog>();
+        Dialogs ??= Render<RadzenDialog>();
         return Render(parameters ?? (_ => { }));
+    }
+
+    /// <summary>
+    /// The size the browser measures for the clock's gauge.
+    /// </summary>
+    protected void MeasureGauges()
+    {
+        foreach (var identifier in new[] { "Radzen.createGauge", "Radzen.createResizable" })
+        {
+            JSInterop.Setup<Radzen.Blazor.Rendering.Rect>(identifier, _ => true).SetResult(new Radzen.Blazor.Rendering.Rect { Width = 200, Height = 200 });
+        }
     }
 
     /// <summary>
@@ -169,7 +180,7 @@ public abstract class ComponentTestBase : BunitContext
     protected Task<dynamic> OpenDialog<TComponent>(Dictionary<string, object> parameters = null)
         where TComponent : ComponentBase
     {
-        Dialogs = Render<RadzenDialog>();
+        Dialogs ??= Render<RadzenDialog>();
         var dialogService = Services.GetRequiredService<DialogService>();
         return Renderer.Dispatcher.InvokeAsync(() => dialogService.OpenAsync<TComponent>(typeof(TComponent).Name, parameters));
     }

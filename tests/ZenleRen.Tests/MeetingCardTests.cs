@@ -20,17 +20,6 @@ public class MeetingCardTests : ComponentTestBase
         return new ZenleRenMeeting(await Graph.Me.Events[posted.Id].GetAsync());
     }
 
-    /// <summary>
-    /// The size the browser measures for the clock's gauge.
-    /// </summary>
-    private void MeasureGauges()
-    {
-        foreach (var identifier in new[] { "Radzen.createGauge", "Radzen.createResizable" })
-        {
-            JSInterop.Setup<Radzen.Blazor.Rendering.Rect>(identifier, _ => true).SetResult(new Radzen.Blazor.Rendering.Rect { Width = 200, Height = 200 });
-        }
-    }
-
     private static Agenda Agenda(string name, params string[] items)
     {
         var agenda = new Agenda { Name = name };

@@ -13,7 +13,7 @@ public class MeetingPageTests : ComponentTestBase
     {
         var posted = await AddEvent("Quarterly planning", DateTime.Now.AddDays(1), "bob@contoso.com", "carol@fabrikam.com");
         await Services.GetRequiredService<ZenleRenUser>().PopulateAsync(Graph);
-        JSInterop.Setup<Radzen.Blazor.Rendering.Rect>("Radzen.createGauge", _ => true).SetResult(new Radzen.Blazor.Rendering.Rect { Width = 200, Height = 200 });
+        MeasureGauges();
 
         var cut = RenderWithDialogs<Meeting>(p => p.Add(c => c.Id, posted.Id));
 
