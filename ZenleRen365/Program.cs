@@ -1,4 +1,5 @@
 using Ganss.Xss;
+using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Graph;
 using Microsoft.Kiota.Abstractions.Authentication;
@@ -24,6 +25,7 @@ builder.Services.AddScoped<ZenleRenActionItems>();
 builder.Services.AddScoped<IMeeting, ZenleRenMeeting>();
 builder.Services.AddScoped<SignInStandIn.SignInStandIn>();
 builder.Services.AddScoped<AuthenticationStateProvider>(sp => sp.GetRequiredService<SignInStandIn.SignInStandIn>());
+builder.Services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme).AddCookie(options => options.LoginPath = "/authentication/login");
 builder.Services.AddAuthorizationCore();
 builder.Services.AddCascadingAuthenticationState();
 
@@ -31,6 +33,7 @@ var app = builder.Build();
 
 app.UseAntiforgery();
 app.MapStaticAssets();
-app.MapRazorComponents<App>().AddInteractiveServerRenderMode().AddAdditionalAssemblies(typeof(SignInStandIn.SignInStandIn).Assembly);
+app.MapRazorComponents<App>().AddInteractiveServerRenderMode();
+SignInStandIn.SignInStandIn.MapEndpoints(app);
 
 app.Run();

@@ -1,18 +1,23 @@
 // Stand-in for the Microsoft 365 sign-in, which these machines cannot reach: the user is signed
-// out at first, authentication/login signs in as the user that Graph answers for /me, and
-// authentication/logout signs out. The sign-in lasts as long as the browser's circuit.
+// out at first, authentication/login signs the browser in as the user that Graph answers for /me
+// with a sign-in cookie, which the browser keeps until it is closed, and authentication/logout
+// removes the cookie.
 using System.Security.Claims;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
 using Microsoft.Graph;
 using ZenleRen365.Shared;
 
 namespace SignInStandIn
 {
-    public class SignInStandIn : AuthenticationStateProvider
+    public class SignInStandIn : AuthenticationStateProvider, IHostEnvironmentAuthenticationStateProvider
     {
         private readonly GraphServiceClient _graph;
         private readonly ZenleRenUser _user;
-        private ClaimsPrincipal _principal = new(new ClaimsIdentity());
+        private Task<AuthenticationState> _state = Task.FromResult(new AuthenticationState(new ClaimsPrincipal(new ClaimsIdentity())));
 
         public SignInStandIn(GraphServiceClient graph, ZenleRenUser user)
         {
@@ -20,22 +25,44 @@ namespace SignInStandIn
             _user = user;
         }
 
-        public override Task<AuthenticationState> GetAuthenticationStateAsync() => Task.FromResult(new AuthenticationState(_principal));
+        public override Task<AuthenticationState> GetAuthenticationStateAsync() => _state;
 
         /// <summary>
-        /// Signs in as Graph's user and fills ZenleRenUser from /me.
+        /// Takes the user of the browser's cookie, which the circuit hands on, and fills ZenleRenUser from /me as the sign-in does.
         /// </summary>
-        public async Task SignInAsync()
+        public void SetAuthenticationState(Task<AuthenticationState> authenticationStateTask)
         {
-            await _user.PopulateAsync(_graph);
-            _principal = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, _user.DisplayName), new Claim(ClaimTypes.Email, _user.Email) }, "SignInStandIn"));
-            NotifyAuthenticationStateChanged(GetAuthenticationStateAsync());
+            _state = PopulateUserAsync(authenticationStateTask);
+            NotifyAuthenticationStateChanged(_state);
         }
 
-        public void SignOut()
+        private async Task<AuthenticationState> PopulateUserAsync(Task<AuthenticationState> authenticationStateTask)
         {
-            _principal = new ClaimsPrincipal(new ClaimsIdentity());
-            NotifyAuthenticationStateChanged(GetAuthenticationStateAsync());
+            var state = await authenticationStateTask;
+            if (state.User.Identity?.IsAuthenticated == true)
+            {
+                await _user.PopulateAsync(_graph);
+            }
+            return state;
+        }
+
+        /// <summary>
+        /// The server's authentication/login, which signs the browser in as Graph's user and returns to
+        /// the page asked for, and authentication/logout, which signs it out and returns to the home page.
+        /// </summary>
+        public static void MapEndpoints(IEndpointRouteBuilder app)
+        {
+            app.MapGet("/authentication/login", async (HttpContext http, GraphServiceClient graph, ZenleRenUser user, string returnUrl) =>
+            {
+                await user.PopulateAsync(graph);
+                await http.SignInAsync(new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, user.DisplayName), new Claim(ClaimTypes.Email, user.Email) }, "SignInStandIn")));
+                return Results.LocalRedirect(returnUrl ?? "/");
+            });
+            app.MapGet("/authentication/logout", async (HttpContext http) =>
+            {
+                await http.SignOutAsync();
+                return Results.LocalRedirect("/");
+            });
         }
     }
 }
