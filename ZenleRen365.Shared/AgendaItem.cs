@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 namespace ZenleRen.Components
 {
     /// <summary>
-    /// SetAgenda copies only Title from an item into a meeting.
+    /// SetAgenda copies Title into a meeting, and Percentage as the item's share of the meeting's Duration.
     /// </summary>
     public class AgendaItem
     {

@@ -115,9 +115,8 @@ namespace ZenleRen.Components.Schedule
 
             if (resast != null)
             {
-                // Only the name is added to the drop-down; FullAgendaList is not reloaded, so
-                // picking the new name in OnChange finds no match until the chooser is opened
-                // again.
+                // The new agenda joins FullAgendaList, where OnChange looks it up, and its name the drop-down.
+                FullAgendaList.Agendas.Add((Agenda)resast);
                 AgendaList.Add(((Agenda)resast).Name);
                 _SysLogger.LogDebug("ADDING " + ((Agenda)resast).Name + " To Agenda List");
                 StateHasChanged();

@@ -226,14 +226,15 @@ public partial class MeetingTimer : ComponentBase, IDisposable
         paused = !paused;
         if (runningMeeting.Status != MeetingStatus.Paused)
         {
-            // Setting oldStatus here means OnAfterRender sees no change if the meeting status
-            // later becomes the same value.
+            // oldStatus follows the status set here, so OnAfterRender leaves the countdown to this method.
+            runningMeeting.Status = MeetingStatus.Paused;
             oldStatus = MeetingStatus.Paused;
             Paused.InvokeAsync(timeTook);
             countdown.Dispose();
         }
         else
         {
+            runningMeeting.Status = MeetingStatus.Running;
             oldStatus = MeetingStatus.Running;
             Started.InvokeAsync(DateTime.Now.ToLocalTime());
             countdown = new System.Timers.Timer(1000);

@@ -408,8 +408,8 @@ namespace ZenleRen.Components.Files
             if (Root != null)
             {
                 // Opens the meeting folder (Root after init) in a new browser tab through
-                // window.open.
-                await JSRuntime.InvokeAsync<object>("open", new object[] { Root.WebUrl! ,"_blank"});
+                // window.open, whose result (the new window) is not asked for.
+                await JSRuntime.InvokeVoidAsync("open", new object[] { Root.WebUrl! ,"_blank"});
             }
         }
     }

@@ -142,8 +142,8 @@ namespace ZenleRen.Components
         }
 
         /// <summary>
-        /// Replaces any existing agenda. Each item gets only its Title and a start time of now, and
-        /// Duration and estStartTime keep their defaults.
+        /// Replaces any existing agenda. Each item gets its Title, its Percentage of the meeting's
+        /// Duration (negative, as the meeting's is) and a start time of now; estStartTime keeps its default.
         /// </summary>
         public void SetAgenda(Agenda myAgenda)
         {
@@ -155,6 +155,7 @@ namespace ZenleRen.Components
                 var newItem = new MeetingAgendaItems();
                 newItem.actualStartTime = DateTime.Now.ToUniversalTime();
                 newItem.Title = item.Title;
+                newItem.Duration = this.Duration * (double)(item.Percentage / 100);
                 newItem.isCompleted = false;
 
                 this.MeetingAgenda.Add(newItem);

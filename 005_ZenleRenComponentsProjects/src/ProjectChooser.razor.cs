@@ -60,7 +60,7 @@ namespace ZenleRen.Components.Projects
             if (chosenPlan != null)
             {
                 // The meeting is linked and notified before tasks are fetched, so listeners see
-                // the new project even if task loading fails.
+                // the new project even if task loading fails; it is notified again with the tasks.
                 runningMeeting.Project = chosenPlan;
                 runningMeeting.Notify();
 
@@ -90,6 +90,7 @@ namespace ZenleRen.Components.Projects
                     runningMeeting.ActionItems.Add(new ZenleRenTask(task));
 
                 }
+                runningMeeting.Notify();
                 dialogService.Close(chosenPlan);
             }
             else

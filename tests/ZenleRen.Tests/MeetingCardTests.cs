@@ -83,24 +83,30 @@ public class MeetingCardTests : ComponentTestBase
         Assert.Equal(new[] { "Went well", "To improve" }, meeting.MeetingAgenda.Select(i => i.Title));
         Assert.True(changes > 0);
 
-        _ = OpenDialog<AgendaChooser>(new Dictionary<string, object> { { "RunningMeeting", meeting } });
+        result = OpenDialog<AgendaChooser>(new Dictionary<string, object> { { "RunningMeeting", meeting } });
         InDialog("li");
         Dialogs.FindAll("button").First(b => b.TextContent == "CreateNew").Click();
         InDialog("textarea");
         Dialogs.FindAll("input")[0].Change("Planning");
         Dialogs.FindAll("button").Last(b => b.TextContent.Contains("Save")).Click();
-        Dialogs.WaitForAssertion(() => Assert.Contains(Dialogs.FindAll("li"), li => li.TextContent.Trim() == "Planning"), Wait);
+        Choose("Planning");
+        Dialogs.FindAll("button").First(b => b.TextContent == "Save").Click();
+        await result.WaitAsync(Wait);
+        Assert.Empty(meeting.MeetingAgenda);
     }
 
     [Fact]
-    public async Task EditAgendaDialogSavesTheRowsInTheirTypedOrder()
+    public async Task EditAgendaDialogSavesTheRowsInTheirTypedOrderAndMinutes()
     {
         var meeting = await Meeting();
-        meeting.SetAgenda(Agenda("Weekly", "Welcome", "Numbers", "Close"));
+        var agenda = Agenda("Weekly", "Welcome", "Numbers", "Close");
+        (agenda.Items[0].Percentage, agenda.Items[1].Percentage, agenda.Items[2].Percentage) = (10, 50, 40);
+        meeting.SetAgenda(agenda);
         var changes = 0;
         meeting.OnChange += () => changes++;
         var result = OpenDialog<EditAgendaDialog>(new Dictionary<string, object> { { "runningMeeting", meeting } });
         Assert.Equal(new[] { "1", "2", "3" }, InDialog("tbody").QuerySelectorAll("tr").Select(r => r.QuerySelector("input")!.GetAttribute("value")));
+        Assert.Equal(new[] { "6.00", "30.00", "24.00" }, Dialogs.FindAll("tbody tr").Select(r => r.QuerySelectorAll("input")[2].GetAttribute("value")));
 
         Dialogs.FindAll("tbody tr")[1].QuerySelector("i")!.Click();
         Dialogs.FindAll("button").First(b => b.TextContent == "Add").Click();
@@ -110,6 +116,7 @@ public class MeetingCardTests : ComponentTestBase
         await result.WaitAsync(Wait);
 
         Assert.Equal(new[] { "Coffee", "Welcome", "Close" }, meeting.MeetingAgenda.Select(i => i.Title));
+        Assert.Equal(new[] { 0d, 6, 24 }, meeting.MeetingAgenda.Select(i => -i.Duration.TotalMinutes));
         Assert.Equal(2, changes);
     }
 
@@ -160,9 +167,14 @@ public class MeetingCardTests : ComponentTestBase
         Assert.Equal("color:green;", cut.Find("h1").GetAttribute("style"));
 
         await Icon("pause").ClickAsync(new());
+        Assert.Equal(MeetingStatus.Paused, meeting.Status);
+        await Icon("pause").ClickAsync(new());
+        Assert.Equal(MeetingStatus.Running, meeting.Status);
+        await Icon("pause").ClickAsync(new());
         Assert.Equal("color:green; cursor:pointer;", Icon("play_arrow").GetAttribute("style"));
         await Icon("play_arrow").ClickAsync(new());
         Assert.Equal("color:grey", Icon("play_arrow").GetAttribute("style"));
+        Assert.Equal(MeetingStatus.Running, meeting.Status);
 
         await Icon("stop").ClickAsync(new());
         Assert.Equal(MeetingStatus.Ended, meeting.Status);

@@ -40,8 +40,8 @@ public class ProjectsTests : ComponentTestBase
     public async Task ProjectChooserLinksThePlanAndAddsEveryTask()
     {
         var meeting = new ZenleRenMeeting();
-        var changes = 0;
-        meeting.OnChange += () => changes++;
+        var actionItemsSeen = new List<int>();
+        meeting.OnChange += () => actionItemsSeen.Add(meeting.ActionItems.Count);
         var result = OpenDialog<ProjectChooser>(new Dictionary<string, object> { { "runningMeeting", meeting } });
         Dialogs.WaitForAssertion(() => Assert.Equal(new[] { "Plan 01", "Plan 02", "Plan 03", "Plan 04" }, Dialogs.FindAll("li").Select(li => li.TextContent.Trim())), Wait);
 
@@ -50,7 +50,7 @@ public class ProjectsTests : ComponentTestBase
         var plan = (PlannerPlan)await result.WaitAsync(Wait);
         Assert.Equal("plan-01", plan.Id);
         Assert.Same(plan, meeting.Project);
-        Assert.Equal(1, changes);
+        Assert.Equal(new[] { 0, 7 }, actionItemsSeen);
         Assert.Equal(Enumerable.Range(1, 7).Select(i => $"Plan task {i}"), meeting.ActionItems.Select(t => t.title));
         Assert.True(meeting.ActionItems[0].Completed);
         Assert.Equal(new DateTime(2027, 2, 1), meeting.ActionItems[1].dueDateTime);
