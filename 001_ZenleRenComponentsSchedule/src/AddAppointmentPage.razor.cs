@@ -189,7 +189,7 @@ namespace ZenleRen.Components.Schedule
         {
             // The dialog result is null when the pattern dialog is dismissed. Any non-null result
             // must be a ZenleRenRecurrance, or the cast below throws.
-            dynamic results =  await _dialogService.OpenAsync<RecurrencePattern>(Loc["Recurrence"], new Dictionary<string, object>());
+            dynamic results =  await _dialogService.OpenAsync<RecurrencePattern>(Loc["Recurrence"], new Dictionary<string, object> { { "dueDate", model.Start } });
             if(results != null)
             {
                 _SysLogger.LogDebug($"AddAppointment - Got RecurrancePatternBack");

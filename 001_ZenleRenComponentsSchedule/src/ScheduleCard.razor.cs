@@ -87,8 +87,11 @@ namespace ZenleRen.Components.Schedule
 
 
             // The scheduler field is only set once the reference capture below has run during
-            // rendering.
-            await scheduler.Reload();
+            // rendering; until then, that first render shows the new list itself.
+            if (scheduler != null)
+            {
+                await scheduler.Reload();
+            }
         }
 
 
@@ -132,7 +135,8 @@ namespace ZenleRen.Components.Schedule
         /// </summary>
         private async Task OnAddAppointmentClick()
         {
-            await _dialogService.OpenAsync<AddAppointmentPage>(@Loc["AddMeeting"]);
+            await _dialogService.OpenAsync<AddAppointmentPage>(@Loc["AddMeeting"],
+                new Dictionary<string, object> { { "Start", DateTime.Now }, { "End", DateTime.Now.AddHours(1) } });
             await LoadCalendar();
         }
 

@@ -161,9 +161,6 @@ namespace ZenleRen.Components.ActionItems
             args.Skip = 0;
             args.Top = 25;
             LoadData(args);
-            // After LoadData, data and count are set again to all open items, without paging.
-            data = totalactionitems.ActionItems.Where(a => a.Completed == false).ToList<ZenleRenTask>();
-            count = data.Count();
         }
 
         protected void AllClick()
@@ -180,8 +177,11 @@ namespace ZenleRen.Components.ActionItems
         {
             var x = await _dialogService.OpenAsync<AddActionItem>(Loc["AddActionItem"]);
             // The dialog result is cast directly to ZenleRenTask and appended to the in-memory
-            // list. The reload below is what makes it appear in the grid.
-            totalactionitems.ActionItems.Add((ZenleRenTask)x);
+            // list, unless the dialog was cancelled (null). The reload below is what makes it appear in the grid.
+            if (x != null)
+            {
+                totalactionitems.ActionItems.Add((ZenleRenTask)x);
+            }
 
             LoadDataArgs args = new LoadDataArgs();
             args.Skip = 0;

@@ -18,7 +18,7 @@ public partial class EditActionItem
     public ZenleRenTask model { get; set; }
     public int rating { get; set; }
     ZenleRenRecurrance recurrance { get; set; }
-    protected override void OnParametersSet()
+    protected override void OnInitialized()
     {
         // An unset due date (DateTime's default) becomes one week from now, e.g. opened on the 3rd
         // it shows the 10th.
@@ -97,12 +97,14 @@ public partial class EditActionItem
         }
 
 
+        todoTask.Body = new ItemBody { Content = model.body, ContentType = BodyType.Html };
         Console.WriteLine(JsonSerializer.Serialize(todoTask));
 
         var lists = await _graph.Me.Todo.Lists.GetAsync();
         // Writes to the first list returned, so model.id must belong to a task in that list; an
         // empty result makes lists[0] throw before the dialog closes.
         await _graph.Me.Todo.Lists[lists.Value[0].Id].Tasks[model.id].PatchAsync(todoTask);
+        model.importance = importance.ToString();
         _dialogService.Close(model);
     }
     private void Cancel()

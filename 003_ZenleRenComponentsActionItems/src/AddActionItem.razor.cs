@@ -77,6 +77,7 @@ namespace ZenleRen.Components.ActionItems
             { myval = Importance.High; }
             if (rating < 2)
             { myval = Importance.Low; }
+            model.importance = myval.ToString();
             TodoTask todoTask = new TodoTask();
 
             // Recurrence is set only when MakeRecurring got a pattern back. Without one, the task

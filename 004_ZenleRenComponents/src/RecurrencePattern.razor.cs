@@ -113,9 +113,9 @@ namespace ZenleRen.Components
                     break;
             }
             RecurrenceRange thisRecurrenceRange = new RecurrenceRange();
-            // The range start comes from the startDate parameter and keeps only the calendar date.
+            // The range start comes from the Start field and keeps only the calendar date.
             // The time of day is discarded.
-            thisRecurrenceRange.StartDate = new Microsoft.Kiota.Abstractions.Date(startDate.Year, startDate.Month, startDate.Day);
+            thisRecurrenceRange.StartDate = new Microsoft.Kiota.Abstractions.Date(RecurrenceStart.Year, RecurrenceStart.Month, RecurrenceStart.Day);
             // These checks run in order, and a later match overwrites Type. If more than one flag
             // is true, EndDate wins over Numbered, and Numbered wins over NoEnd. If no flag is
             // true, Type stays unset.

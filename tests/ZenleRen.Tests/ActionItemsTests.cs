@@ -62,6 +62,7 @@ public class ActionItemsTests : ComponentTestBase
 
         cut.FindAll("button").First(b => b.TextContent.Contains("Open")).Click();
         cut.WaitForAssertion(() => Assert.Contains("Task 03", Titles()), Wait);
+        Assert.Equal(25, Titles().Count());
         cut.FindAll("tr.rz-data-row").First(r => r.TextContent.Contains("Task 03")).QuerySelector(".rz-chkbox")!.Click();
         cut.WaitForAssertion(() => Assert.DoesNotContain("Task 03", Titles()), Wait);
         Assert.Equal(Microsoft.Graph.Models.TaskStatus.Completed, (await TodoTasks()).Single(t => t.Id == "task-03").Status);
@@ -71,6 +72,10 @@ public class ActionItemsTests : ComponentTestBase
         cut.FindAll("tr.rz-data-row").First(r => r.TextContent.Contains("Task 03")).QuerySelector(".rz-chkbox")!.Click();
         await Eventually(async () => (await TodoTasks()).Single(t => t.Id == "task-03").Status == Microsoft.Graph.Models.TaskStatus.NotStarted);
 
+        cut.FindAll("button").First(b => b.TextContent.Contains("New")).Click();
+        InDialog("input[name=Title]");
+        Dialogs.FindAll("button").First(b => b.TextContent.Contains("Cancel")).Click();
+        cut.WaitForAssertion(() => Assert.Equal(25, Titles().Count()), Wait);
         cut.FindAll("button").First(b => b.TextContent.Contains("New")).Click();
         InDialog("input[name=Title]").Change("Brand new");
         Dialogs.Find("form").Submit();
@@ -104,7 +109,7 @@ public class ActionItemsTests : ComponentTestBase
 
         var model = (ZenleRenTask)await result.WaitAsync(Wait);
         var task = (await TodoTasks()).Single(t => t.Id == model.id);
-        Assert.Equal(("Write the report", Importance.High), (task.Title, task.Importance));
+        Assert.Equal(("Write the report", Importance.High, "High"), (task.Title, task.Importance, model.importance));
         Assert.Equal("<p><b>Details</b></p>", task.Body?.Content);
         Assert.StartsWith("2099-03-04", task.DueDateTime.DateTime);
         Assert.Equal(RecurrencePatternType.Weekly, task.Recurrence.Pattern.Type);
@@ -117,15 +122,16 @@ public class ActionItemsTests : ComponentTestBase
         await items.LoadItemsAsync(Graph);
         var result = OpenDialog<EditActionItem>(new Dictionary<string, object> { { "model", items.ActionItems.Single(t => t.id == "task-04") } });
 
-        MakeWeeklyRecurrence();
         InDialog("input[name=Title]").Change("Task four");
         Dialogs.Find("button[aria-label='Rate 1']").Click();
+        MakeWeeklyRecurrence();
         Dialogs.Find("input[type=date]").Change("2099-05-06");
+        await Dialogs.InvokeAsync(() => Dialogs.FindComponent<RadzenHtmlEditor>().Instance.ValueChanged.InvokeAsync("<p>To everyone</p>"));
         Dialogs.Find("form").Submit();
-        await result.WaitAsync(Wait);
+        Assert.Equal("Low", ((ZenleRenTask)await result.WaitAsync(Wait)).importance);
 
         var task = (await TodoTasks()).Single(t => t.Id == "task-04");
-        Assert.Equal(("Task four", Importance.Low), (task.Title, task.Importance));
+        Assert.Equal(("Task four", Importance.Low, "<p>To everyone</p>"), (task.Title, task.Importance, task.Body?.Content));
         Assert.StartsWith("2099-05-06", task.DueDateTime.DateTime);
         Assert.Equal(RecurrencePatternType.Weekly, task.Recurrence.Pattern.Type);
         Assert.Null(task.Recurrence.Range.StartDate);

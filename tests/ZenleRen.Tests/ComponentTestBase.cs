@@ -49,20 +49,7 @@ public abstract class ComponentTestBase : BunitContext
     {
         _graphStandIn = GraphStandInApp.Create(new[] { "--urls", "http://127.0.0.1:0", "--GraphData", Path.Combine(AppContext.BaseDirectory, "graphdata.tests.json"), "--PageSize", "5" });
         _graphStandIn.StartAsync().GetAwaiter().GetResult();
-        return new GraphServiceClient(new HttpClient(new NetworkLatency { InnerHandler = new HttpClientHandler() }), new AnonymousAuthenticationProvider(), _graphStandIn.Urls.First() + "/v1.0");
-    }
-
-    /// <summary>
-    /// Graph is a remote service: its answers never arrive before a component's first render, as
-    /// the stand-in's on loopback could.
-    /// </summary>
-    private class NetworkLatency : DelegatingHandler
-    {
-        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-        {
-            await Task.Delay(20, cancellationToken);
-            return await base.SendAsync(request, cancellationToken);
-        }
+        return new GraphServiceClient(new HttpClient(), new AnonymousAuthenticationProvider(), _graphStandIn.Urls.First() + "/v1.0");
     }
 
     protected override void Dispose(bool disposing)

@@ -10,7 +10,7 @@ namespace ZenleRen.Tests;
 public class RecurrencePatternTests : ComponentTestBase
 {
     private Task<dynamic> OpenPattern() => OpenDialog<ZenleRen.Components.RecurrencePattern>(
-        new Dictionary<string, object> { { "dueDate", new DateTime(2026, 3, 2) }, { "startDate", new DateTime(2026, 3, 2) } });
+        new Dictionary<string, object> { { "dueDate", new DateTime(2026, 3, 2) } });
 
     [Theory]
     [InlineData("Daily", "Never")]
@@ -48,12 +48,13 @@ public class RecurrencePatternTests : ComponentTestBase
                 dialog.FindAll("input[type=date]")[1].Change("2026-12-31");
                 break;
         }
+        dialog.FindAll("input[type=date]")[0].Change("2027-03-03");
         dialog.FindAll("button").First(b => b.TextContent.Contains("Save")).Click();
 
         var recurrence = (ZenleRenRecurrance)await result.WaitAsync(Wait);
         var pattern = recurrence.Recurrance;
         var range = recurrence.RecurrenceRange;
-        Assert.Equal(new Microsoft.Kiota.Abstractions.Date(2026, 3, 2), range.StartDate);
+        Assert.Equal(new Microsoft.Kiota.Abstractions.Date(2027, 3, 3), range.StartDate);
         switch (type)
         {
             case "Daily":

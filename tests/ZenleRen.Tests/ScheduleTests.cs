@@ -52,7 +52,8 @@ public class ScheduleTests : ComponentTestBase
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".rz-event-content[title='Now']")), Wait);
 
         await cut.InvokeAsync(() => cut.FindAll("i").First(i => i.TextContent == "add").Click());
-        InDialog("input#title").Change("Added");
+        Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), InDialog("input#start").GetAttribute("value"));
+        Dialogs.Find("input#title").Change("Added");
         Dialogs.Find("input#start").Change(DateTime.Now.AddMinutes(45).ToString("yyyy-MM-ddTHH:mm"));
         Dialogs.Find("form").Submit();
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".rz-event-content[title='Added']")), Wait);
@@ -96,7 +97,7 @@ public class ScheduleTests : ComponentTestBase
         Dialogs.Find("form").Submit();
         appointment = (ZenleRenAppointment)await recurring.WaitAsync(Wait);
         posted = await Graph.Me.Events[appointment.iD].GetAsync();
-        Assert.Equal(RecurrencePatternType.Daily, posted.Recurrence.Pattern.Type);
+        Assert.Equal((RecurrencePatternType.Daily, new Microsoft.Kiota.Abstractions.Date(start.Year, start.Month, start.Day)), (posted.Recurrence.Pattern.Type.Value, posted.Recurrence.Range.StartDate.Value));
         Assert.Equal(("ann@contoso.com", AttendeeType.Required), (posted.Attendees.Single().EmailAddress.Address, posted.Attendees.Single().Type.Value));
 
         var cancelled = OpenDialog<AddAppointmentPage>(new Dictionary<string, object> { { "Start", start } });
