@@ -268,9 +268,8 @@ namespace ZenleRen.Components.Schedule
                 form.AddAttribute(36, "id", "start");
                 form.AddAttribute(37, "class", InputClass);
                 form.AddAttribute(38, "Value", model.Start);
-                // Editing Start here only sets Start, so End is not shifted to keep the one-hour
-                // span.
-                form.AddAttribute(39, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, value => model.Start = value));
+                // Editing Start moves End to one hour after it; End can still be edited after that.
+                form.AddAttribute(39, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, StartChanged));
                 form.AddAttribute(40, "ValueExpression", (Expression<Func<DateTime>>)(() => model.Start));
                 form.CloseComponent();
                 form.CloseElement();

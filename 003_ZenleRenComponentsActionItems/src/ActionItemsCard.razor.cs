@@ -136,6 +136,8 @@ public class ActionItemsCard : ComponentBase
         // A null value drops the style attribute, leaving the default link colour.
         builder.AddAttribute(6, "style", dueToday ? "color:orange" : overdue ? "color:red" : null);
         builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => EditActionItem(item)));
+        // The href stays for the link's look; the click opens the edit dialog here instead of navigating.
+        builder.AddEventPreventDefaultAttribute(14, "onclick", true);
         if (hasDueDate)
         {
             builder.AddContent(8, item.dueDateTime.ToShortDateString());
@@ -149,6 +151,8 @@ public class ActionItemsCard : ComponentBase
         {
             builder.OpenComponent<RadzenIcon>(10);
             builder.AddAttribute(11, "Icon", icon);
+            // Material Symbols draws "star" unfilled unless the icon's fill is set.
+            builder.AddAttribute(15, "Style", icon == "star" ? "--rz-icon-fill: 1" : null);
             builder.CloseComponent();
         }
         if (dueToday)

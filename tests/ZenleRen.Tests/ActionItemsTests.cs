@@ -28,11 +28,18 @@ public class ActionItemsTests : ComponentTestBase
         Assert.Equal(new[] { "color:orange", "color:red" }, items.Skip(8).Select(a => a.GetAttribute("style")));
         Assert.Null(items[0].GetAttribute("style"));
         Assert.Equal("...", cut.FindAll("a[href='/actionitems']").Last().TextContent);
-        Assert.Equal(3, items[8].QuerySelectorAll("i").Count(i => i.TextContent == "star"));
-        Assert.Equal(1, items[9].QuerySelectorAll("i").Count(i => i.TextContent == "star"));
+        int Filled(IElement a) => a.QuerySelectorAll("i[style*='--rz-icon-fill: 1']").Count(i => i.TextContent == "star");
+        Assert.Equal(new[] { 2, 3, 1 }, new[] { items[1], items[8], items[9] }.Select(Filled));
 
-        items[0].Click();
-        Assert.Equal("Task 08", InDialog("input[name=Title]").GetAttribute("value"));
+        Assert.NotNull(items[1].GetAttribute("blazor:onclick:preventdefault"));
+        items[1].Click();
+        InDialog("input[name=Title]").Change("Task seven");
+        Dialogs.Find("button[aria-label='Rate 3']").Click();
+        Dialogs.Find("form").Submit();
+        cut.WaitForAssertion(() => Assert.Equal(3, Filled(cut.FindAll("a[href='/actionitems'][blazor\\:onclick]")[1])), Wait);
+        Assert.Contains("Task seven", cut.FindAll("a[href='/actionitems']")[1].TextContent);
+        var task = (await TodoTasks()).Single(t => t.Id == "task-07");
+        Assert.Equal(("Task seven", Importance.High), (task.Title, task.Importance));
         cut.Find("i").Click();
         cut.WaitForAssertion(() => Assert.EndsWith("/actionitems", Services.GetRequiredService<NavigationManager>().Uri), Wait);
     }

@@ -82,10 +82,13 @@ public class ScheduleTests : ComponentTestBase
         var start = DateTime.Today.AddDays(1).AddHours(9);
         var single = OpenDialog<AddAppointmentPage>(new Dictionary<string, object> { { "Start", start }, { "End", start.AddHours(1) } });
         InDialog("input#title").Change("One off");
+        Dialogs.Find("input#start").Change(start.AddDays(2).ToString("yyyy-MM-ddTHH:mm"));
+        Assert.StartsWith(start.AddDays(2).AddHours(1).ToString("yyyy-MM-ddTHH:mm"), Dialogs.Find("input#end").GetAttribute("value"));
         Dialogs.Find("form").Submit();
         var appointment = (ZenleRenAppointment)await single.WaitAsync(Wait);
         var posted = await Graph.Me.Events[appointment.iD].GetAsync();
         Assert.Equal(("One off", null, 0), (posted.Subject, posted.Recurrence, posted.Attendees.Count));
+        Assert.Equal((start.AddDays(2), start.AddDays(2).AddHours(1)), (DateTime.Parse(posted.Start.DateTime), DateTime.Parse(posted.End.DateTime)));
 
         var recurring = OpenDialog<AddAppointmentPage>(new Dictionary<string, object> { { "Start", start }, { "End", start.AddHours(1) } });
         InDialog("input#title").Change("Daily stand-up");
