@@ -55,7 +55,7 @@ namespace ZenleRen.Components.Schedule
             }
         }
         [Parameter]
-        public DateTime End { get; set; } = DateTime.Now.AddHours(1);
+        public DateTime? End { get; set; }
 
         ZenleRenAppointment model = new ZenleRenAppointment();
         [Parameter]
@@ -67,13 +67,13 @@ namespace ZenleRen.Components.Schedule
         /// <summary>
         /// Blazor assigns parameters before this runs, so model.End is taken from the End
         /// parameter. This replaces the Start + 1 hour that the Start setter stored. If the caller
-        /// omits End, it keeps its default of one hour after the component was created.
+        /// omits End, it is one hour after Start.
         /// </summary>
         protected override void OnParametersSet()
         {
             _SysLogger.LogDebug($"START: {Start}");
             model.Start = Start;
-            model.End = End;
+            model.End = End ?? Start.AddHours(1);
             SetStartPicked(Start);
         }
 

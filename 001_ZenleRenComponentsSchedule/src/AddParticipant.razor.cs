@@ -50,6 +50,9 @@ namespace ZenleRen.Components.Schedule
         [Inject]
         DialogService dialogService { get; set; }
 
+        [Inject]
+        NotificationService _notification { get; set; }
+
         protected override void OnParametersSet()
         {
             // Runs on every parameter set, so any text typed into model is replaced by
@@ -58,56 +61,64 @@ namespace ZenleRen.Components.Schedule
             model.Email = emailAddress;
         }
 
-        async void OnSubmit()
+        async Task OnSubmit()
         {
-            // The event is read first so the patch can carry the full attendee list; Graph
-            // replaces the Attendees collection on PATCH, so sending only the new entry would drop
-            // everyone already invited.
-            var eventer = await _graph.Me.Events[MeetingId].GetAsync();
+            try
+            {
+                // The event is read first so the patch can carry the full attendee list; Graph
+                // replaces the Attendees collection on PATCH, so sending only the new entry would drop
+                // everyone already invited.
+                var eventer = await _graph.Me.Events[MeetingId].GetAsync();
 
-            // A fresh Event is patched instead of the fetched one, so only Attendees is sent and
-            // the other event fields are left as stored.
-            Event thisEvts = new Event();
-            if (eventer.Attendees != null)
-            {
-                thisEvts.Attendees = eventer.Attendees;
-            }
-            else
-            {
-                // An event with no attendees yields null here; an empty list keeps ToList below
-                // from throwing.
-                thisEvts.Attendees = new List<Attendee>();
-            }
-
-            List<Attendee> atts = thisEvts.Attendees.ToList();
-            // No duplicate check is made, so an address already on the event is added a second
-            // time.
-            atts.Add(new Attendee
-            {
-                EmailAddress = new EmailAddress
+                // A fresh Event is patched instead of the fetched one, so only Attendees is sent and
+                // the other event fields are left as stored.
+                Event thisEvts = new Event();
+                if (eventer.Attendees != null)
                 {
-                    Address = model.Email
-                },
-                Type = AttendeeType.Required
-            });
+                    thisEvts.Attendees = eventer.Attendees;
+                }
+                else
+                {
+                    // An event with no attendees yields null here; an empty list keeps ToList below
+                    // from throwing.
+                    thisEvts.Attendees = new List<Attendee>();
+                }
 
-            thisEvts.Attendees = atts;
+                List<Attendee> atts = thisEvts.Attendees.ToList();
+                // No duplicate check is made, so an address already on the event is added a second
+                // time.
+                atts.Add(new Attendee
+                {
+                    EmailAddress = new EmailAddress
+                    {
+                        Address = model.Email
+                    },
+                    Type = AttendeeType.Required
+                });
 
-            _SysLogger.LogDebug("Updating Meeting in Graph");
-            // The running meeting is updated only after this call returns; if the patch throws,
-            // the local list and the dialog stay unchanged.
-            await _graph.Me.Events[MeetingId].PatchAsync(thisEvts);
-            _SysLogger.LogDebug("Done");
+                thisEvts.Attendees = atts;
+
+                _SysLogger.LogDebug("Updating Meeting in Graph");
+                // The running meeting is updated only after this call returns; if the patch throws,
+                // the local list and the dialog stay unchanged.
+                await _graph.Me.Events[MeetingId].PatchAsync(thisEvts);
+                _SysLogger.LogDebug("Done");
 
 
-            runningMeeting.Attendees.Add(new MeetingAttendee
+                runningMeeting.Attendees.Add(new MeetingAttendee
+                {
+                    Email = model.Email
+                });
+
+                // The model is the dialog result, so the caller receives the submitted e-mail, while
+                // Cancel returns null.
+                dialogService.Close(model);
+            }
+            catch (Exception exp)
             {
-                Email = model.Email
-            });
-
-            // The model is the dialog result, so the caller receives the submitted e-mail, while
-            // Cancel returns null.
-            dialogService.Close(model);
+                // The dialog stays open, so the address can be sent again or the dialog cancelled.
+                _notification.Notify(NotificationSeverity.Error, Loc["ErrorOccurred"], exp.Message, duration: 3000);
+            }
         }
 
         void OnChange(string value)

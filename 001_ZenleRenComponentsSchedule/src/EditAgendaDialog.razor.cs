@@ -41,8 +41,8 @@ namespace ZenleRen.Components.Schedule
             
             foreach (var item in runningMeeting.MeetingAgenda)
             {
-                agenda.Add (new mtgEditAgenda() { Index=(runningMeeting.MeetingAgenda.IndexOf(item) + 1).ToString(),Item=item.Title,Duration=-item.Duration.TotalMinutes});
-                totalduration -= item.Duration.TotalMinutes; 
+                agenda.Add (new mtgEditAgenda() { Index=(runningMeeting.MeetingAgenda.IndexOf(item) + 1).ToString(),Item=item.Title,Duration=item.Duration.TotalMinutes});
+                totalduration += item.Duration.TotalMinutes; 
             }
             items = runningMeeting.MeetingAgenda.Count;
             var ts = runningMeeting.EndDate - runningMeeting.StartDate;

@@ -329,7 +329,7 @@ public class MeetingAgendaCard : ComponentBase
     /// </summary>
     static void AddItemText(RenderTreeBuilder builder, int sequence, MeetingAgendaItems item)
     {
-        var remaining = -item.Duration;
+        var remaining = item.Duration;
         builder.AddContent(sequence, remaining.Hours);
         builder.AddContent(sequence + 1, ":");
         builder.AddContent(sequence + 2, remaining.Minutes.ToString("D2"));

@@ -160,7 +160,9 @@ public partial class MeetingTimer : ComponentBase, IDisposable
             if (runningMeeting.Status == MeetingStatus.Running)
             {
                 playing = true;
-                // The previous countdown is not disposed here before a new one replaces it.
+                // The previous countdown, such as the one clickPlay started, is disposed before a
+                // new one replaces it.
+                countdown?.Dispose();
                 countdown = new System.Timers.Timer(1000);
                 countdown.Elapsed += cdtick;
                 countdown.Start();
@@ -194,8 +196,11 @@ public partial class MeetingTimer : ComponentBase, IDisposable
         _SysLogger.LogDebug("Play Clicked");
         clickreset = false;
         playing = true;
-        // ActualStart is stamped on every play click, so a resume also resets it.
-        runningMeeting.ActualStart = DateTime.Now;
+        // ActualStart is stamped on every play click but a resume, which keeps the real start.
+        if (runningMeeting.Status != MeetingStatus.Paused)
+        {
+            runningMeeting.ActualStart = DateTime.Now;
+        }
         countdown = new System.Timers.Timer(1000);
         countdown.Elapsed += cdtick;
         countdown.Start();
@@ -206,7 +211,7 @@ public partial class MeetingTimer : ComponentBase, IDisposable
         if (runningMeeting.CurrentAgendaItem == 0)
         {
             runningMeeting.CurrentAgendaItem = 1;
-            if (runningMeeting.MeetingAgenda != null)
+            if (runningMeeting.MeetingAgenda?.Count > 0)
             {
                 runningMeeting.MeetingAgenda[0].status = AgendaItemStatus.running;
             }
@@ -254,7 +259,7 @@ public partial class MeetingTimer : ComponentBase, IDisposable
             try
             {
                 // If disposing throws, the meeting status falls back to NotStarted.
-                countdown.Dispose();
+                countdown?.Dispose();
             }
             catch
             {
@@ -270,7 +275,7 @@ public partial class MeetingTimer : ComponentBase, IDisposable
             Ended.InvokeAsync(timeTook);
             try
             {
-                countdown.Dispose();
+                countdown?.Dispose();
             }
             catch
             {
@@ -301,8 +306,9 @@ public partial class MeetingTimer : ComponentBase, IDisposable
         _SysLogger.LogDebug($"Calculating with status {runningMeeting.Status}");
         if ((runningMeeting.Status == MeetingStatus.Paused) || (runningMeeting.Status == MeetingStatus.Ended))
         {
-            // Paused or Ended: timeTook is the planned end minus the actual start.
-            timeTook = runningMeeting.EndDate - runningMeeting.ActualStart;
+            // Paused: timeTook is the planned end minus the actual start; Ended: the time the
+            // meeting took, its actual end minus its actual start.
+            timeTook = (runningMeeting.Status == MeetingStatus.Ended ? runningMeeting.ActualEnd : runningMeeting.EndDate) - runningMeeting.ActualStart;
         }
         if (runningMeeting.Status == MeetingStatus.Running)
         {

@@ -24,6 +24,7 @@ namespace ZenleRen.Components.Schedule
         [Inject] private DialogService _dialogService { get; set; } = null!;
         [Inject] private IStringLocalizer<ZenleRen365.Shared.zenleRen365Strings> Loc { get; set; } = null!;
         [Inject] private Microsoft.Graph.GraphServiceClient _graph { get; set; } = null!;
+        [Inject] private NotificationService _notification { get; set; } = null!;
 
         public bool Expanded { get; set; } = true;
         [Parameter]
@@ -108,53 +109,58 @@ namespace ZenleRen.Components.Schedule
                 loading = true;
                 StateHasChanged();
 
-
-                //get the live meeting object from graph.
-                Microsoft.Graph.Models.Event live_event = await _graph.Me.Events[runningMeeting.meetingId].GetAsync();
-
-
-                //prepare the event object that we will update it with
-                Microsoft.Graph.Models.Event update_event = new Event();
-
-                if (live_event.Attendees != null)
+                try
                 {
-                    // A Graph PATCH replaces the whole attendees collection, so the full current
-                    // list is sent back minus one entry. Sending only the change would drop
-                    // everyone else.
-                    update_event.Attendees = live_event.Attendees;
+                    //get the live meeting object from graph.
+                    Microsoft.Graph.Models.Event live_event = await _graph.Me.Events[runningMeeting.meetingId].GetAsync();
+
+
+                    //prepare the event object that we will update it with
+                    Microsoft.Graph.Models.Event update_event = new Event();
+
+                    if (live_event.Attendees != null)
+                    {
+                        // A Graph PATCH replaces the whole attendees collection, so the full current
+                        // list is sent back minus one entry. Sending only the change would drop
+                        // everyone else.
+                        update_event.Attendees = live_event.Attendees;
+                    }
+                    else
+                    {
+                        update_event.Attendees = new List<Attendee>();
+                    }
+
+                    // get the Graph.Attendee object to remove by looking for the
+                    // blazor.attendee we clicked on.
+
+                    Microsoft.Graph.Models.Attendee attendeetoremove = update_event.Attendees.Where(a => a.EmailAddress.Address == thisAttendee.Email).FirstOrDefault();
+
+                    //remove the Graph Attendee object from the list
+                    List<Microsoft.Graph.Models.Attendee> newattendee = update_event.Attendees.ToList();
+                    newattendee.Remove(attendeetoremove);
+
+                    //replace the running meeting attendee list and the event attendee 
+                    update_event.Attendees = newattendee;
+
+
+                    //Update Graph
+                    _SysLogger.LogDebug("Updating Meeting in Graph");
+                    await _graph.Me.Events[runningMeeting.meetingId].PatchAsync(update_event);
+
+                    _SysLogger.LogDebug($"Done");
+
+                    // The local list is changed once Graph has been updated, so a failed update leaves
+                    // the attendee shown.
+                    runningMeeting.Attendees.Remove(runningMeeting.Attendees.Where(a => a.Email == thisAttendee.Email).First());
+
+                    // Notify raises OnChange, so every subscriber, this card included, re-renders from
+                    // the updated local list.
+                    runningMeeting.Notify();
                 }
-                else
+                catch (Exception exp)
                 {
-                    update_event.Attendees = new List<Attendee>();
+                    _notification.Notify(NotificationSeverity.Error, Loc["ErrorOccurred"], exp.Message, duration: 3000);
                 }
-
-                // get the Graph.Attendee object to remove by looking for the
-                // blazor.attendee we clicked on.
-
-                Microsoft.Graph.Models.Attendee attendeetoremove = update_event.Attendees.Where(a => a.EmailAddress.Address == thisAttendee.Email).First();
-
-                //remove the Graph Attendee object from the list
-                List<Microsoft.Graph.Models.Attendee> newattendee = update_event.Attendees.ToList();
-                newattendee.Remove(attendeetoremove);
-
-                //replace the running meeting attendee list and the event attendee 
-                update_event.Attendees = newattendee;
-                // The local list is changed before the PATCH, so the card already shows the
-                // removal while Graph is being updated.
-                runningMeeting.Attendees.Remove(runningMeeting.Attendees.Where(a => a.Email == attendeetoremove.EmailAddress.Address).First());
-
-
-                //Update Graph
-                _SysLogger.LogDebug("Updating Meeting in Graph");
-                await _graph.Me.Events[runningMeeting.meetingId].PatchAsync(update_event);
-
-                _SysLogger.LogDebug($"Done");
-
-
-
-                // Notify raises OnChange, so every subscriber, this card included, re-renders from
-                // the updated local list.
-                runningMeeting.Notify();
                 loading = false;
                 StateHasChanged();
             }

@@ -83,7 +83,7 @@ namespace ZenleRen.Components
             this.StartDate = DateTime.Parse(thisMeeting.Start.DateTime).ToLocalTime();
             this.EndDate = DateTime.Parse(thisMeeting.End.DateTime).ToLocalTime();
             this.Name = thisMeeting.Subject;
-            this.Duration = this.StartDate - this.EndDate;
+            this.Duration = this.EndDate - this.StartDate;
             this._notes = thisMeeting.Body.Content;
             this.AdditionalNotes = new List<MeetingNotesItem>();
             this.Status = MeetingStatus.NotStarted;
@@ -143,7 +143,7 @@ namespace ZenleRen.Components
 
         /// <summary>
         /// Replaces any existing agenda. Each item gets its Title, its Percentage of the meeting's
-        /// Duration (negative, as the meeting's is) and a start time of now; estStartTime keeps its default.
+        /// Duration and a start time of now; estStartTime keeps its default.
         /// </summary>
         public void SetAgenda(Agenda myAgenda)
         {

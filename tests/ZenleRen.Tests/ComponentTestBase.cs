@@ -52,6 +52,16 @@ public abstract class ComponentTestBase : BunitContext
         return new GraphServiceClient(new HttpClient(), new AnonymousAuthenticationProvider(), _graphStandIn.Urls.First() + "/v1.0");
     }
 
+    /// <summary>
+    /// Stops the Graph stand-in: Graph's next requests fail as they do when the network is down.
+    /// </summary>
+    protected Task StopGraph() => _graphStandIn.StopAsync();
+
+    /// <summary>
+    /// The summaries of the errors the components have notified.
+    /// </summary>
+    protected IEnumerable<string> Errors => Services.GetRequiredService<NotificationService>().Messages.Where(m => m.Severity == NotificationSeverity.Error).Select(m => m.Summary);
+
     protected override void Dispose(bool disposing)
     {
         base.Dispose(disposing);

@@ -34,12 +34,14 @@ public class MeetingCardTests : ComponentTestBase
         var cut = RenderWithDialogs<MeetingAgendaCard>(p => p.Add(c => c.runningMeeting, meeting));
         Assert.Equal("NoAgendaDefined", cut.Find("p").TextContent);
 
-        meeting.SetAgenda(Agenda("Weekly", "Welcome", "Numbers", "Close"));
+        var weekly = Agenda("Weekly", "Welcome", "Numbers", "Close");
+        weekly.Items[0].Percentage = 10;
+        meeting.SetAgenda(weekly);
         meeting.Status = MeetingStatus.Running;
         meeting.CurrentAgendaItem = 1;
         meeting.MeetingAgenda[0].status = AgendaItemStatus.running;
         cut.Render();
-        Assert.Contains("Welcome", cut.Find(".progress-bar").TextContent);
+        Assert.Equal("0:06 - Welcome", cut.Find(".progress-bar").TextContent);
 
         await cut.FindAll("button").Single(b => b.TextContent == ">").ClickAsync(new());
         Assert.Equal((AgendaItemStatus.completed, AgendaItemStatus.running), (meeting.MeetingAgenda[0].status, meeting.MeetingAgenda[1].status));
@@ -116,7 +118,7 @@ public class MeetingCardTests : ComponentTestBase
         await result.WaitAsync(Wait);
 
         Assert.Equal(new[] { "Coffee", "Welcome", "Close" }, meeting.MeetingAgenda.Select(i => i.Title));
-        Assert.Equal(new[] { 0d, 6, 24 }, meeting.MeetingAgenda.Select(i => -i.Duration.TotalMinutes));
+        Assert.Equal(new[] { 0d, 6, 24 }, meeting.MeetingAgenda.Select(i => i.Duration.TotalMinutes));
         Assert.Equal(2, changes);
     }
 
@@ -158,7 +160,9 @@ public class MeetingCardTests : ComponentTestBase
         meeting.SetAgenda(Agenda("Weekly", "Welcome", "Numbers"));
         meeting.EndDate = DateTime.Now.AddHours(1);
         MeasureGauges();
-        var cut = Render<MeetingTimer>(p => p.Add(c => c.runningMeeting, meeting).Add(c => c.StartTime, meeting.StartDate).Add(c => c.EndTime, meeting.EndDate));
+        var (ticks, ended) = (0, TimeSpan.Zero);
+        var cut = Render<MeetingTimer>(p => p.Add(c => c.runningMeeting, meeting).Add(c => c.StartTime, meeting.StartDate).Add(c => c.EndTime, meeting.EndDate)
+            .Add(c => c.MeetingClick, _ => ticks++).Add(c => c.Ended, span => ended = span));
         IElement Icon(string name) => cut.FindAll("i").First(i => i.TextContent == name);
 
         await Icon("play_arrow").ClickAsync(new());
@@ -180,6 +184,14 @@ public class MeetingCardTests : ComponentTestBase
         Assert.Equal(MeetingStatus.Ended, meeting.Status);
         Assert.True(meeting.ActualEnd > DateTime.Now.AddMinutes(-1));
         Assert.Equal("color:black;", cut.Find("h1").GetAttribute("style"));
+        // The time the meeting took, not the time it was planned to take.
+        Assert.Equal("00:00", cut.Find("h1").TextContent);
+        Assert.True(ended < TimeSpan.FromMinutes(1));
+        // No countdown goes on ticking once the meeting has ended.
+        await Task.Delay(1200);
+        var ticksAtEnd = ticks;
+        await Task.Delay(1500);
+        Assert.Equal(ticksAtEnd, ticks);
 
         var guest = Render<MeetingTimer>(p => p.Add(c => c.runningMeeting, new ZenleRenMeeting()).Add(c => c.GuestMode, true));
         Assert.Equal(new[] { "expand_more" }, guest.FindAll("i").Select(i => i.TextContent));
@@ -190,6 +202,7 @@ public class MeetingCardTests : ComponentTestBase
     {
         var meeting = await Meeting();
         meeting.EndDate = DateTime.Now.AddMinutes(-5);
+        meeting.SetAgenda(new Agenda { Name = "Empty" });
         MeasureGauges();
         var cut = Render<MeetingTimer>(p => p.Add(c => c.runningMeeting, meeting));
         await cut.FindAll("i").First(i => i.TextContent == "play_arrow").ClickAsync(new());
@@ -225,6 +238,21 @@ public class MeetingCardTests : ComponentTestBase
         Dialogs.FindAll("button").First(b => b.TextContent == "Yes").Click();
         cut.WaitForAssertion(() => Assert.DoesNotContain("bob@contoso.com", cut.Markup), Wait);
         await Eventually(async () => (await Graph.Me.Events[meeting.meetingId].GetAsync()).Attendees.Select(a => a.EmailAddress.Address).SequenceEqual(new[] { "carol@fabrikam.com" }));
+
+        // When Graph cannot be reached, the error is shown and the card and the dialog stay as they were.
+        await StopGraph();
+        await cut.InvokeAsync(() => cut.FindAll("i").First(i => i.TextContent == "close").Click());
+        InDialog(".rz-dialog-confirm-buttons");
+        Dialogs.FindAll("button").First(b => b.TextContent == "Yes").Click();
+        cut.WaitForAssertion(() => Assert.Single(Errors), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("carol@fabrikam.com - None", cut.Markup), Wait);
+        Services.GetRequiredService<Radzen.NotificationService>().Messages.Clear();
+        await cut.InvokeAsync(() => cut.FindAll("i").First(i => i.TextContent == "add").Click());
+        InDialog("input").Change("dan@fabrikam.com");
+        Dialogs.Find("form").Submit();
+        Dialogs.WaitForAssertion(() => Assert.Single(Errors), Wait);
+        Assert.Single(Dialogs.FindComponents<AddParticipant>());
+        Assert.Equal(new[] { "carol@fabrikam.com" }, meeting.Attendees.Select(a => a.Email));
     }
 
     [Fact]

@@ -104,7 +104,7 @@ public class ScheduleTests : ComponentTestBase
         Assert.Equal(("ann@contoso.com", AttendeeType.Required), (posted.Attendees.Single().EmailAddress.Address, posted.Attendees.Single().Type.Value));
 
         var cancelled = OpenDialog<AddAppointmentPage>(new Dictionary<string, object> { { "Start", start } });
-        InDialog("input#title");
+        Assert.StartsWith(start.AddHours(1).ToString("yyyy-MM-ddTHH:mm"), InDialog("input#end").GetAttribute("value"));
         Dialogs.FindAll("button").First(b => b.TextContent.Contains("Cancel")).Click();
         Assert.Null(await cancelled.WaitAsync(Wait));
     }
