@@ -99,7 +99,7 @@ namespace ZenleRen.Components.Files
                 };
                 if (GraphService != null)
                 {
-                    Drootfolder = await GraphService.Drives["me"].Items.PostAsync(mRootFolder);
+                    Drootfolder = await GraphService.Drives["me"].Items[Root.Id].Children.PostAsync(mRootFolder);
                     Agenda agenda = new Agenda() { Name = $"{Loc["StandardMeeting"]}", isTemplate = true };
                     agenda.Items.Add(new AgendaItem
                     {
@@ -147,6 +147,11 @@ namespace ZenleRen.Components.Files
                     }
                 }
 
+            }
+            // Without a graph client no meeting folder is found or made, so the card stays as it is.
+            if (meetingFolder == null)
+            {
+                return;
             }
             //add folder ID to the meeting
             runningMeeting.MeetingFolderId = meetingFolder!.Id!;
@@ -294,17 +299,20 @@ namespace ZenleRen.Components.Files
             loadedFiles.Clear();
 
             // GetMultipleFiles throws when more than maxAllowedFiles (3) are picked, before any
-            // file is added.
-            foreach (var file in e.GetMultipleFiles(maxAllowedFiles))
+            // file is added; nothing is uploaded then.
+            try
             {
-                try
+                foreach (var file in e.GetMultipleFiles(maxAllowedFiles))
                 {
                     loadedFiles.Add(file);
                 }
-                catch
-                {
-                    // ignored
-                }
+            }
+            catch (InvalidOperationException cause)
+            {
+                _notifyService.Notify(new Radzen.NotificationMessage { Severity = Radzen.NotificationSeverity.Error, Summary = $"{Loc["UploadFailed"]}", Detail = cause.Message, Duration = 3000 });
+                isUploading = false;
+                isLoading = false;
+                return;
             }
 
             foreach (var thisFile in loadedFiles)
@@ -327,7 +335,10 @@ namespace ZenleRen.Components.Files
                 // The whole file is buffered in memory, since LargeFileUploadTask needs a stream
                 // whose Length is known for progress and slicing.
                 using var streamReader = new MemoryStream();
-                await stream.CopyToAsync(streamReader);
+                using (stream)
+                {
+                    await stream.CopyToAsync(streamReader);
+                }
                 using (var filestream = streamReader)
                 {
 
@@ -379,11 +390,13 @@ namespace ZenleRen.Components.Files
                             else
                             {
                                 _SysLogger.LogDebug("Upload Failed");
+                                _notifyService.Notify(new Radzen.NotificationMessage { Severity = Radzen.NotificationSeverity.Error, Summary = $"{Loc["UploadFailed"]}", Detail = thisFile.Name, Duration = 3000 });
                             }
                         }
                         catch (ServiceException cause)
                         {
                             _SysLogger.LogDebug("Error Uploading: " + cause.ToString());
+                            _notifyService.Notify(new Radzen.NotificationMessage { Severity = Radzen.NotificationSeverity.Error, Summary = $"{Loc["UploadFailed"]}", Detail = cause.Message, Duration = 3000 });
                         }
                     }
                 }

@@ -71,7 +71,6 @@ namespace GraphStandIn
             Send(v1.MapDelete, "/drives/me/items/{id}", (ctx, body) => { store.DeleteItem(Route(ctx, "id")); return Results.NoContent(); });
             Get("/drives/me/items/{id}/children", ctx => Page(ctx, store.Children(Route(ctx, "id")).Select(c => store.ItemView(c, BaseUrl(ctx), false))));
             Send(v1.MapPost, "/drives/me/items/{id}/children", (ctx, body) => Json(store.ItemView(store.AddItem(Route(ctx, "id"), body), BaseUrl(ctx), false), 201));
-            Send(v1.MapPost, "/drives/me/items", (ctx, body) => Json(store.ItemView(store.AddItem(store.RootId, body), BaseUrl(ctx), false), 201));
             v1.MapPut("/drives/me/items/{id}/content", (HttpContext ctx, string id) => Guard(async () =>
             {
                 using var content = new MemoryStream();

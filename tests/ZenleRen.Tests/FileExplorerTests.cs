@@ -34,6 +34,9 @@ public class FileExplorerTests : ComponentTestBase
         await ShowMeetingFolder(meeting);
         Assert.Single((await Graph.Drives["me"].Items[(await DriveItemAt("zenleRen365")).Id].Children.GetAsync()).Value);
         Assert.Equal(3, (await Graph.Drives["me"].Items[folder.Id].Children.GetAsync()).Value.Count);
+
+        // Without a graph client there is no folder to show.
+        Assert.Equal("Files", Render<FileExplorer>().Find("h3 span").TextContent);
     }
 
     [Fact]
@@ -62,6 +65,12 @@ public class FileExplorerTests : ComponentTestBase
         var stored = await DriveItemAt("zenleRen365", meeting.ICalUId, "report.pdf");
         var download = (await Graph.Drives["me"].Items[stored.Id].GetAsync()).AdditionalData["@microsoft.graph.downloadUrl"].ToString();
         Assert.Equal(report, await new HttpClient().GetByteArrayAsync(download));
+
+        // More files than three at once are refused, and the folder is shown again.
+        cut.FindComponent<InputFile>().UploadFiles(Enumerable.Range(1, 4).Select(i => InputFileContent.CreateFromText("Note", $"note{i}.txt")).ToArray());
+        cut.WaitForAssertion(() => Assert.Single(Errors), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("report.pdf", cut.Markup), Wait);
+        Assert.DoesNotContain("note1.txt", cut.Markup);
     }
 
     [Fact]
