@@ -29,6 +29,8 @@ namespace ZenleRen.Components.ActionItems
         private DialogService _dialogService { get; set; }
         [Inject]
         private NavigationManager _navman { get; set; }
+        [Inject]
+        private NotificationService _notification { get; set; }
 
 
         /// <summary>
@@ -66,7 +68,7 @@ namespace ZenleRen.Components.ActionItems
         /// </summary>
         private bool isLoading { get; set; } = true;
 
-        protected async override void OnInitialized()
+        protected async override Task OnInitializedAsync()
         {
             OpenType = Loc["ShowingOpenItems"];
             OpenOnly = true;
@@ -75,8 +77,15 @@ namespace ZenleRen.Components.ActionItems
 
 
             // The full list comes from Graph once. Open/All switches, adds and completion changes
-            // all work on this in-memory copy.
-            await totalactionitems.LoadItemsAsync(_graph);
+            // all work on this in-memory copy, which stays empty when Graph cannot be read.
+            try
+            {
+                await totalactionitems.LoadItemsAsync(_graph);
+            }
+            catch (Exception exp)
+            {
+                _notification.Notify(NotificationSeverity.Error, Loc["ErrorOccurred"], exp.Message, duration: 3000);
+            }
             myArgs.Skip = 0;
             // Top matches the grid's PageSize of 25, so the first load fills exactly one page.
             myArgs.Top = 25;

@@ -64,7 +64,7 @@ public partial class EditActionItem
                 Importance = importance,
                 DueDateTime = new DateTimeTimeZone
                 {
-                    DateTime = model.dueDateTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss"),
+                    DateTime = model.dueDateTime.ToString("yyyy-MM-ddTHH:mm:ss"),
                     TimeZone = System.TimeZoneInfo.Local.Id
                 }
             };
@@ -84,7 +84,7 @@ public partial class EditActionItem
                 Importance = importance,
                 DueDateTime = new DateTimeTimeZone
                 {
-                    DateTime = model.dueDateTime.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss"),
+                    DateTime = model.dueDateTime.ToString("yyyy-MM-ddTHH:mm:ss"),
                     TimeZone = System.TimeZoneInfo.Local.Id
                 },
                 Recurrence = new PatternedRecurrence

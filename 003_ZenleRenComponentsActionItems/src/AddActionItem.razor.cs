@@ -34,14 +34,16 @@ namespace ZenleRen.Components.ActionItems
         public int rating { get; set; } = 0;
 
         /// <summary>
-        /// This runs on every parameter update, not only the first. Each run logs again and resets
-        /// the due date to seven days from now, so a caller passing a model with a due date loses
-        /// it.
+        /// This runs on every parameter update, not only the first. Each run logs again, and a
+        /// model without a due date gets one seven days from now.
         /// </summary>
         protected override void OnParametersSet()
         {
             _logger.PostMessageAsync("Initialized", $"AddActionItem", 0, "Initialized", "zenleRen.Components.AddActionItem", "",thisUser.Email);
-            model.dueDateTime = DateTime.Now.AddDays(7);
+            if (model.dueDateTime == DateTime.MinValue)
+            {
+                model.dueDateTime = DateTime.Now.AddDays(7);
+            }
             // This turns the model's importance text into the star count the rating control shows.
             // Any other value, including null, leaves rating as it was (0 on first use), and 0 is
             // saved as Low.
@@ -137,6 +139,9 @@ namespace ZenleRen.Components.ActionItems
                 // The log entry is written only after AddAsync returns, so a failed save is never
                 // logged as "Saved".
                 await _logger.PostMessageAsync("Saved", $"Action Item " + todoTask.Title, mysw.ElapsedMilliseconds, "Added", "zenleRen.Components.ActionItemsAdd", "", thisUser.Email);
+                // The dialog closes with the model only once the task is saved; after an error it
+                // stays open.
+                _dialogService.Close(model);
 
 
                  
@@ -149,9 +154,6 @@ namespace ZenleRen.Components.ActionItems
  
                
             }
-            // This runs after both success and the caught error, so the dialog always closes with
-            // the model. A caller cannot tell from the result alone whether the task was saved.
-            _dialogService.Close(model);
 
         }
         private void CancelClicked()

@@ -90,6 +90,12 @@ public class ActionItemsTests : ComponentTestBase
         await cut.InvokeAsync(() => grid.Instance.ColumnsCollection.First(c => c.Property == "title").SetFilterValueAsync(null));
         await cut.InvokeAsync(() => grid.Instance.GoToPage(1, true));
         cut.WaitForAssertion(() => Assert.Contains("Brand new", Titles()), Wait);
+
+        // When Graph cannot be reached, the list shows the error and no tasks.
+        await StopGraph();
+        var offline = Render<ActionItemsList>(p => p.Add(c => c._graph, Graph));
+        offline.WaitForAssertion(() => Assert.Single(Errors), Wait);
+        Assert.Empty(offline.FindAll("tr.rz-data-row"));
     }
 
     private void MakeWeeklyRecurrence()
@@ -125,23 +131,34 @@ public class ActionItemsTests : ComponentTestBase
     [Fact]
     public async Task EditActionItemSavesTitleImportanceDueDateAndRecurrence()
     {
-        var items = new ZenleRenActionItems();
-        await items.LoadItemsAsync(Graph);
-        var result = OpenDialog<EditActionItem>(new Dictionary<string, object> { { "model", items.ActionItems.Single(t => t.id == "task-04") } });
+        // The server's local time is Tokyo's, nine hours ahead of UTC.
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            var items = new ZenleRenActionItems();
+            await items.LoadItemsAsync(Graph);
+            var result = OpenDialog<EditActionItem>(new Dictionary<string, object> { { "model", items.ActionItems.Single(t => t.id == "task-04") } });
 
-        InDialog("input[name=Title]").Change("Task four");
-        Dialogs.Find("button[aria-label='Rate 1']").Click();
-        MakeWeeklyRecurrence();
-        Dialogs.Find("input[type=date]").Change("2099-05-06");
-        await Dialogs.InvokeAsync(() => Dialogs.FindComponent<RadzenHtmlEditor>().Instance.ValueChanged.InvokeAsync("<p>To everyone</p>"));
-        Dialogs.Find("form").Submit();
-        Assert.Equal("Low", ((ZenleRenTask)await result.WaitAsync(Wait)).importance);
+            InDialog("input[name=Title]").Change("Task four");
+            Dialogs.Find("button[aria-label='Rate 1']").Click();
+            MakeWeeklyRecurrence();
+            Dialogs.Find("input[type=date]").Change("2099-05-06");
+            await Dialogs.InvokeAsync(() => Dialogs.FindComponent<RadzenHtmlEditor>().Instance.ValueChanged.InvokeAsync("<p>To everyone</p>"));
+            Dialogs.Find("form").Submit();
+            Assert.Equal("Low", ((ZenleRenTask)await result.WaitAsync(Wait)).importance);
 
-        var task = (await TodoTasks()).Single(t => t.Id == "task-04");
-        Assert.Equal(("Task four", Importance.Low, "<p>To everyone</p>"), (task.Title, task.Importance, task.Body?.Content));
-        Assert.StartsWith("2099-05-06", task.DueDateTime.DateTime);
-        Assert.Equal(RecurrencePatternType.Weekly, task.Recurrence.Pattern.Type);
-        Assert.Null(task.Recurrence.Range.StartDate);
+            var task = (await TodoTasks()).Single(t => t.Id == "task-04");
+            Assert.Equal(("Task four", Importance.Low, "<p>To everyone</p>"), (task.Title, task.Importance, task.Body?.Content));
+            Assert.StartsWith("2099-05-06", task.DueDateTime.DateTime);
+            Assert.Equal(RecurrencePatternType.Weekly, task.Recurrence.Pattern.Type);
+            Assert.Null(task.Recurrence.Range.StartDate);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", null);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     [Fact]
