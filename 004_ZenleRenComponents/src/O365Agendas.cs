@@ -56,7 +56,7 @@ namespace ZenleRen.Components
                     Folder = new Folder { },
                     AdditionalData = new Dictionary<string, object>()
                     {
-                        {"@microsoft.grah.conflictBehvior", "rename" }
+                        {"@microsoft.graph.conflictBehavior", "rename" }
                     }
                 };
 
@@ -76,7 +76,7 @@ namespace ZenleRen.Components
                     Folder = new Folder { },
                     AdditionalData = new Dictionary<string, object>()
                     {
-                        {"@microsoft.grah.conflictBehvior", "rename" }
+                        {"@microsoft.graph.conflictBehavior", "rename" }
                     }
                 };
 
@@ -97,6 +97,11 @@ namespace ZenleRen.Components
                 var downloadDetails = await _graph.Drives["me"].Items[myFile.Id].GetAsync();
                 object downloadValue = null;
                 downloadDetails.AdditionalData?.TryGetValue("@microsoft.graph.downloadUrl", out downloadValue);
+                // A subfolder, or any item without a download link, holds no agenda.
+                if (downloadValue == null)
+                {
+                    continue;
+                }
 
                 // The content is downloaded through the plain HttpClient, not the Graph client.
                 var test1 = await _http.GetStringAsync(downloadValue.ToString());

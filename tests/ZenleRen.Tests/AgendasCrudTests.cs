@@ -21,6 +21,9 @@ public class AgendasCrudTests : ComponentTestBase
     [Fact]
     public async Task CreatesEditsAndDeletesAnAgendaFile()
     {
+        // A folder among the agenda files holds no agenda.
+        await new O365Agendas().Setup(Graph, new HttpClient());
+        await Graph.Drives["me"].Items[(await DriveItemAt("ZenleRen", "Agendas")).Id].Children.PostAsync(new Microsoft.Graph.Models.DriveItem { Name = "Archive", Folder = new() });
         var cut = RenderWithDialogs<AgendasCRUD>();
         cut.WaitForState(() => cut.RenderCount > 1, Wait);
 
