@@ -37,6 +37,8 @@ namespace ZenleRen.Components.Projects
 
         [Inject]
         private GraphServiceClient _graph { get; set; }
+        [Inject]
+        private NotificationService _notification { get; set; }
         /// <summary>
         /// Bound to the form as the edit model; only DisplayName is used, as the plan title.
         /// </summary>
@@ -81,10 +83,10 @@ namespace ZenleRen.Components.Projects
         }
 
         /// <summary>
-        /// async void because it is wired as the form's Submit callback; an exception here is not
-        /// awaited by the caller, and ready stays false, leaving the progress bar shown.
+        /// Wired as the form's Submit callback. If a Graph call fails, the error is shown and the
+        /// form comes back in place of the progress bar, with the dialog still open.
         /// </summary>
-        async void OnSubmit(Microsoft.Graph.Models.Group model)
+        async Task OnSubmit(Microsoft.Graph.Models.Group model)
         {
             // Shows the progress bar while the several Graph calls below run.
             ready = false;
@@ -94,36 +96,44 @@ namespace ZenleRen.Components.Projects
             // becomes owner, and First throws if none matches.
             newPlan.Owner = groups.Where(a => a.DisplayName == GroupId).First().Id;
             newPlan.Title = model.DisplayName;
-            var thisPlan = await _graph.Planner.Plans.PostAsync(newPlan);
-            _SysLogger.LogDebug("Created Planner Plan with Id " + thisPlan.Id);
-            User myId = await _graph.Me.GetAsync();
-            // Plan details are read first only to get their ETag, which the update below requires
-            // in If-Match.
-            PlannerPlanDetails toBeUpdated = await _graph.Planner.Plans[thisPlan.Id]
-                .Details
-                .GetAsync();
-            // A fresh object carries only SharedWith, so the PATCH changes just that property.
-            PlannerPlanDetails updateedDeets = new PlannerPlanDetails();
-            updateedDeets.SharedWith = new PlannerUserIds
+            try
             {
-                AdditionalData = new Dictionary<string, object> { { myId.Id, true } }
-            };
+                var thisPlan = await _graph.Planner.Plans.PostAsync(newPlan);
+                _SysLogger.LogDebug("Created Planner Plan with Id " + thisPlan.Id);
+                User myId = await _graph.Me.GetAsync();
+                // Plan details are read first only to get their ETag, which the update below requires
+                // in If-Match.
+                PlannerPlanDetails toBeUpdated = await _graph.Planner.Plans[thisPlan.Id]
+                    .Details
+                    .GetAsync();
+                // A fresh object carries only SharedWith, so the PATCH changes just that property.
+                PlannerPlanDetails updateedDeets = new PlannerPlanDetails();
+                updateedDeets.SharedWith = new PlannerUserIds
+                {
+                    AdditionalData = new Dictionary<string, object> { { myId.Id, true } }
+                };
 
-            await _graph.Planner.Plans[thisPlan.Id]
-                .Details
-                .PatchAsync(updateedDeets, request => request.Headers.Add("If-Match", toBeUpdated.AdditionalData["@odata.etag"].ToString()));
-            PlannerBucket planb = new PlannerBucket();
-            planb.Name = "To do";
-            planb.PlanId = thisPlan.Id;
-            // Planner order hints sort as strings; " !" is a fixed hint for the first and only
-            // bucket.
-            planb.OrderHint = " !";
+                await _graph.Planner.Plans[thisPlan.Id]
+                    .Details
+                    .PatchAsync(updateedDeets, request => request.Headers.Add("If-Match", toBeUpdated.AdditionalData["@odata.etag"].ToString()));
+                PlannerBucket planb = new PlannerBucket();
+                planb.Name = "To do";
+                planb.PlanId = thisPlan.Id;
+                // Planner order hints sort as strings; " !" is a fixed hint for the first and only
+                // bucket.
+                planb.OrderHint = " !";
 
-            await _graph.Planner.Buckets.PostAsync(planb);
+                await _graph.Planner.Buckets.PostAsync(planb);
 
-            ready = true;
-            // Returns the created plan to whoever opened this dialog.
-            DialogService.Close(thisPlan);
+                ready = true;
+                // Returns the created plan to whoever opened this dialog.
+                DialogService.Close(thisPlan);
+            }
+            catch (Exception exp)
+            {
+                _notification.Notify(NotificationSeverity.Error, Loc["ErrorOccurred"], exp.Message, duration: 3000);
+                ready = true;
+            }
         }
 
         private void OnCancel()

@@ -34,6 +34,8 @@ namespace ZenleRen.Components.Projects
         private DialogService dialogService { get; set; }
         [Inject]
         private GraphServiceClient _graph { get; set; }
+        [Inject]
+        private NotificationService _notification { get; set; }
         [Parameter]
         public IMeeting runningMeeting { get; set; }
         /// <summary>
@@ -52,10 +54,10 @@ namespace ZenleRen.Components.Projects
 
         }
         /// <summary>
-        /// async void because it is wired as a click callback; exceptions here are not awaited by
-        /// the caller.
+        /// A failure to read the plan's tasks is shown, and the dialog still closes with the plan,
+        /// which the meeting is already linked to.
         /// </summary>
-        async void OnSave()
+        async Task OnSave()
         {
             if (chosenPlan != null)
             {
@@ -66,29 +68,36 @@ namespace ZenleRen.Components.Projects
 
                 List<PlannerTask> tasks = new List<PlannerTask>();
 
-                var tasksPageOne = await _graph.Planner.Plans[chosenPlan.Id].Tasks.GetAsync();
-                // Create an iterator to maintain state between requests
-                var pageIterator = PageIterator<PlannerTask, PlannerTaskCollectionResponse>
-                    .CreatePageIterator(
-                        _graph,
-                        tasksPageOne,
-                        // Callback executed for each item in the collection
-                        (m) =>
-                        {
-                            tasks.Add(m);
-                            return true;
-                        }
-                    );
-                // Follows every page of the plan's tasks, not just the first response.
-                await pageIterator.IterateAsync();
-
-                foreach (var task in tasks)
+                try
                 {
-                    _SysLogger.LogDebug("Adding Action item " +task.Title);
-                    // Tasks are appended to existing action items; choosing the same plan twice
-                    // adds them again.
-                    runningMeeting.ActionItems.Add(new ZenleRenTask(task));
+                    var tasksPageOne = await _graph.Planner.Plans[chosenPlan.Id].Tasks.GetAsync();
+                    // Create an iterator to maintain state between requests
+                    var pageIterator = PageIterator<PlannerTask, PlannerTaskCollectionResponse>
+                        .CreatePageIterator(
+                            _graph,
+                            tasksPageOne,
+                            // Callback executed for each item in the collection
+                            (m) =>
+                            {
+                                tasks.Add(m);
+                                return true;
+                            }
+                        );
+                    // Follows every page of the plan's tasks, not just the first response.
+                    await pageIterator.IterateAsync();
 
+                    foreach (var task in tasks)
+                    {
+                        _SysLogger.LogDebug("Adding Action item " +task.Title);
+                        // Tasks are appended to existing action items; choosing the same plan twice
+                        // adds them again.
+                        runningMeeting.ActionItems.Add(new ZenleRenTask(task));
+
+                    }
+                }
+                catch (Exception exp)
+                {
+                    _notification.Notify(NotificationSeverity.Error, Loc["ErrorOccurred"], exp.Message, duration: 3000);
                 }
                 runningMeeting.Notify();
                 dialogService.Close(chosenPlan);
@@ -113,13 +122,20 @@ namespace ZenleRen.Components.Projects
 
         /// <summary>
         /// After the create dialog closes, reloads the plans so a newly created one appears in the
-        /// list.
+        /// list; if they cannot be read, the error is shown and the list stays as it was.
         /// </summary>
         async Task NewClicked()
         {
           await dialogService.OpenAsync<Projects.AddProject>(Loc["CreateNewProject"], new Dictionary<string, object>());
-            var m = await _graph.Me.Planner.Plans.GetAsync();
-            ProjectsList =m.Value;
+            try
+            {
+                var m = await _graph.Me.Planner.Plans.GetAsync();
+                ProjectsList =m.Value;
+            }
+            catch (Exception exp)
+            {
+                _notification.Notify(NotificationSeverity.Error, Loc["ErrorOccurred"], exp.Message, duration: 3000);
+            }
             
         }
 

@@ -62,6 +62,11 @@ public abstract class ComponentTestBase : BunitContext
     /// </summary>
     protected IEnumerable<string> Errors => Services.GetRequiredService<NotificationService>().Messages.Where(m => m.Severity == NotificationSeverity.Error).Select(m => m.Summary);
 
+    /// <summary>
+    /// Forgets the notified errors, so that the same error notified again counts.
+    /// </summary>
+    protected void ClearErrors() => Services.GetRequiredService<NotificationService>().Messages.Clear();
+
     protected override void Dispose(bool disposing)
     {
         base.Dispose(disposing);

@@ -246,7 +246,7 @@ public class MeetingCardTests : ComponentTestBase
         Dialogs.FindAll("button").First(b => b.TextContent == "Yes").Click();
         cut.WaitForAssertion(() => Assert.Single(Errors), Wait);
         cut.WaitForAssertion(() => Assert.Contains("carol@fabrikam.com - None", cut.Markup), Wait);
-        Services.GetRequiredService<Radzen.NotificationService>().Messages.Clear();
+        ClearErrors();
         await cut.InvokeAsync(() => cut.FindAll("i").First(i => i.TextContent == "add").Click());
         InDialog("input").Change("dan@fabrikam.com");
         Dialogs.Find("form").Submit();

@@ -54,10 +54,21 @@ public class ProjectsTests : ComponentTestBase
         Assert.Equal(Enumerable.Range(1, 7).Select(i => $"Plan task {i}"), meeting.ActionItems.Select(t => t.title));
         Assert.True(meeting.ActionItems[0].Completed);
         Assert.Equal(new DateTime(2027, 2, 1), meeting.ActionItems[1].dueDateTime);
+
+        // When the tasks cannot be read, the error is shown and the plan stays linked.
+        var offline = new ZenleRenMeeting();
+        result = OpenDialog<ProjectChooser>(new Dictionary<string, object> { { "runningMeeting", offline } });
+        Choose("Plan 02");
+        await StopGraph();
+        ClickInDialog("Save");
+        Assert.Equal("plan-02", ((PlannerPlan)await result.WaitAsync(Wait)).Id);
+        Assert.Equal("plan-02", offline.Project.Id);
+        Assert.Empty(offline.ActionItems);
+        Assert.Single(Errors);
     }
 
     [Fact]
-    public void ProjectChooserListsAPlanMadeWithNew()
+    public async Task ProjectChooserListsAPlanMadeWithNew()
     {
         OpenDialog<ProjectChooser>(new Dictionary<string, object> { { "runningMeeting", new ZenleRenMeeting() } });
         InDialog("li");
@@ -66,6 +77,19 @@ public class ProjectsTests : ComponentTestBase
         Choose("Team 02");
         Dialogs.Find("form").Submit();
         Dialogs.WaitForAssertion(() => Assert.Contains("Launch", Dialogs.FindAll("li").Select(li => li.TextContent.Trim())), Wait);
+
+        // A plan that Graph does not take is not listed, and the chooser goes on.
+        ClickInDialog("CreateNew");
+        InDialog("input[name=Title]").Change("Offline");
+        Choose("Team 01");
+        await StopGraph();
+        Dialogs.Find("form").Submit();
+        Dialogs.WaitForAssertion(() => Assert.Single(Errors), Wait);
+        ClearErrors();
+        ClickInDialog("Cancel");
+        Dialogs.WaitForAssertion(() => Assert.Single(Errors), Wait);
+        Assert.Single(Dialogs.FindComponents<ProjectChooser>());
+        Assert.DoesNotContain("Offline", Dialogs.FindAll("li").Select(li => li.TextContent.Trim()));
     }
 
     [Fact]
@@ -87,5 +111,15 @@ public class ProjectsTests : ComponentTestBase
         Assert.Equal(true, details.SharedWith.AdditionalData["user-1"]);
         var bucket = Assert.Single((await Graph.Planner.Plans[plan.Id].Buckets.GetAsync()).Value);
         Assert.Equal("To do", bucket.Name);
+
+        // When Graph cannot be reached, the error is shown and the form comes back.
+        result = OpenDialog<AddProject>();
+        InDialog("input[name=Title]").Change("Offline");
+        Choose("Team 01");
+        await StopGraph();
+        Dialogs.Find("form").Submit();
+        Dialogs.WaitForAssertion(() => Assert.Single(Errors), Wait);
+        Dialogs.WaitForAssertion(() => Assert.Equal("Offline", Dialogs.Find("input[name=Title]").GetAttribute("value")), Wait);
+        Assert.False(result.IsCompleted);
     }
 }
