@@ -160,9 +160,8 @@ public partial class MeetingTimer : ComponentBase, IDisposable
             if (runningMeeting.Status == MeetingStatus.Running)
             {
                 playing = true;
-                // The previous countdown, such as the one clickPlay started, is disposed before a
-                // new one replaces it.
-                countdown?.Dispose();
+                // clickPlay and clickPause record the status they set, so no countdown of theirs is
+                // replaced here.
                 countdown = new System.Timers.Timer(1000);
                 countdown.Elapsed += cdtick;
                 countdown.Start();
@@ -222,6 +221,8 @@ public partial class MeetingTimer : ComponentBase, IDisposable
             Started.InvokeAsync(DateTime.Now.ToLocalTime());
         }
         runningMeeting.Status = MeetingStatus.Running;
+        // oldStatus follows the status set here, so OnAfterRender leaves the countdown to this method.
+        oldStatus = MeetingStatus.Running;
         paused = false;
     }
 
