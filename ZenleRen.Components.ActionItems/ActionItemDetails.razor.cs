@@ -19,9 +19,9 @@ public class ActionItemDetails : ComponentBase
     /// Assigned nowhere in this component; rendering shows only a fixed heading.
     /// </summary>
     private ZenleRenTask thisTask { get; set; }
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.AddMarkupContent(0, "<h3>ActionItemDetails</h3>");
+        builder.AddMarkupContent(0, "<h3>ActionItemDetails</h3>");
     }
     [Inject]
     private ZenleRenUser thisUser { get; set; }

@@ -58,7 +58,7 @@ namespace ZenleRen.Components.Projects
         {
             loading = true;
             StateHasChanged();
-            await dialogService.OpenAsync<Projects.ProjectChooser>(@Loc["ChooseOrCreate"],
+            await dialogService.OpenAsync<Projects.ProjectChooser>(Loc["ChooseOrCreate"],
                 new Dictionary<string, object>() { { "runningMeeting", runningMeeting } });
             loading = false;
         }

@@ -68,7 +68,7 @@ namespace ZenleRen.Components.Schedule
             _SysLogger.LogDebug("Adding Attendee to meeting");
             //open dialog box
 
-            AddParticipant.Model result = await _dialogService.OpenAsync<AddParticipant>(@Loc["AddParticipant"],
+            AddParticipant.Model result = await _dialogService.OpenAsync<AddParticipant>(Loc["AddParticipant"],
                                    new Dictionary<string, object>() { { "MeetingId", runningMeeting.meetingId }, { "runningMeeting", runningMeeting } } );
 
 
@@ -94,7 +94,7 @@ namespace ZenleRen.Components.Schedule
             if (runningMeeting.EndDate <= DateTime.Now.ToUniversalTime())
             {
 
-                dialogResult = await _dialogService.Confirm(@Loc["AreYouSure"], $"{@Loc["Remove"]} {thisAttendee.Name}? {@Loc["PartRemoveWarn"]}", new ConfirmOptions() { OkButtonText = @Loc["Yes"], CancelButtonText = @Loc["No"] });
+                dialogResult = await _dialogService.Confirm(Loc["AreYouSure"], $"{Loc["Remove"]} {thisAttendee.Name}? {Loc["PartRemoveWarn"]}", new ConfirmOptions() { OkButtonText = Loc["Yes"], CancelButtonText = Loc["No"] });
 
             }
             else

@@ -97,7 +97,7 @@ namespace ZenleRen.Components.Schedule
 
         private async Task OnSlotSelect(SchedulerSlotSelectEventArgs args)
         {
-            var result = await DialogService.OpenAsync<AddAppointmentPage>(@Loc["AddMeeting"],
+            var result = await DialogService.OpenAsync<AddAppointmentPage>(Loc["AddMeeting"],
                 new Dictionary<string, object> { { "Start", args.Start }, { "End", args.Start.AddHours(1) } } );
 
             // The dialog result is cast to an appointment. The dialog closes with null when
@@ -135,7 +135,7 @@ namespace ZenleRen.Components.Schedule
         /// </summary>
         private async Task OnAddAppointmentClick()
         {
-            await _dialogService.OpenAsync<AddAppointmentPage>(@Loc["AddMeeting"],
+            await _dialogService.OpenAsync<AddAppointmentPage>(Loc["AddMeeting"],
                 new Dictionary<string, object> { { "Start", DateTime.Now }, { "End", DateTime.Now.AddHours(1) } });
             await LoadCalendar();
         }

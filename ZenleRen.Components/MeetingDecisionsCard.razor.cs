@@ -1,6 +1,5 @@
 using ZenleRen365.Shared;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Radzen;
@@ -122,7 +121,7 @@ public class MeetingDecisionsCard: ComponentBase {
                         content.OpenComponent<RadzenIcon>(18);
                         // A missing IconName becomes an empty string, so the icon component always
                         // gets a string value.
-                        content.AddAttribute(19, "Icon", RuntimeHelpers.TypeCheck<string>(decision.IconName ?? ""));
+                        content.AddAttribute(19, "Icon", decision.IconName ?? "");
                         content.AddAttribute(20, "style", "color:green;");
                         content.CloseComponent();
                         content.AddContent(21, " ");
@@ -140,7 +139,7 @@ public class MeetingDecisionsCard: ComponentBase {
                         content.AddAttribute(28, "style", "cursor:pointer;");
                         content.AddAttribute(29, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => EditDecision(decision)));
                         content.OpenComponent<RadzenIcon>(30);
-                        content.AddAttribute(31, "Icon", RuntimeHelpers.TypeCheck<string>(decision.IconName ?? ""));
+                        content.AddAttribute(31, "Icon", decision.IconName ?? "");
                         content.AddAttribute(32, "style", "color:red;");
                         content.CloseComponent();
                         content.AddContent(33, " ");
@@ -158,7 +157,7 @@ public class MeetingDecisionsCard: ComponentBase {
                         content.AddAttribute(40, "style", "cursor:pointer;");
                         content.AddAttribute(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => EditDecision(decision)));
                         content.OpenComponent<RadzenIcon>(42);
-                        content.AddAttribute(43, "Icon", RuntimeHelpers.TypeCheck<string>(decision.IconName ?? ""));
+                        content.AddAttribute(43, "Icon", decision.IconName ?? "");
                         content.AddAttribute(44, "style", "color:blue;");
                         content.CloseComponent();
                         content.AddContent(45, " ");
@@ -176,7 +175,7 @@ public class MeetingDecisionsCard: ComponentBase {
                         content.AddAttribute(52, "style", "cursor:pointer");
                         content.AddAttribute(53, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => EditDecision(decision)));
                         content.OpenComponent<RadzenIcon>(54);
-                        content.AddAttribute(55, "Icon", RuntimeHelpers.TypeCheck<string>(decision.IconName ?? ""));
+                        content.AddAttribute(55, "Icon", decision.IconName ?? "");
                         content.AddAttribute(56, "style", "color:grey;");
                         content.CloseComponent();
                         content.AddContent(57, " ");

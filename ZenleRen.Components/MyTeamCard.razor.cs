@@ -1,6 +1,5 @@
 using ZenleRen365.Shared;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Radzen;
@@ -98,8 +97,8 @@ public class MyTeamCard: ComponentBase {
                     content.AddAttribute(14, "class", "col-12 text-truncate");
                     content.OpenComponent<RadzenLink>(15);
                     // Each link points at "/team/" plus the team id.
-                    content.AddAttribute(16, "Path", RuntimeHelpers.TypeCheck<string>("/team/" + team.Id));
-                    content.AddAttribute(17, "Text", RuntimeHelpers.TypeCheck<string>(team.DisplayName));
+                    content.AddAttribute(16, "Path", "/team/" + team.Id);
+                    content.AddAttribute(17, "Text", team.DisplayName);
                     content.CloseComponent();
                     content.CloseElement();
                     content.CloseElement();
