@@ -195,7 +195,7 @@ namespace ZenleRen.Components.Projects
                     // still picks the first team with that name.
                     form.AddAttribute(38, "Data", groups.Select(g => g.DisplayName).Distinct());
                     form.AddAttribute(39, "Name", "group");
-                    form.AddAttribute(40, "Value", (object)GroupId);
+                    form.AddAttribute(40, "Value", GroupId);
                     form.AddAttribute(41, "ValueChanged", EventCallback.Factory.Create<string>(this, value => GroupId = value));
                     form.AddAttribute(42, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => GroupId));
                     form.CloseComponent();

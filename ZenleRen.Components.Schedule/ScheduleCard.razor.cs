@@ -182,7 +182,7 @@ namespace ZenleRen.Components.Schedule
             // day view of the coming appointments
             builder.OpenComponent<RadzenScheduler<ZenleRenAppointment>>(16);
             builder.AddAttribute(17, "style", "height: 400px;");
-            builder.AddAttribute(18, "Data", (IEnumerable<ZenleRenAppointment>)appointments);
+            builder.AddAttribute(18, "Data", appointments);
             builder.AddAttribute(19, "StartProperty", "Start");
             builder.AddAttribute(20, "EndProperty", "End");
             builder.AddAttribute(21, "TextProperty", "Title");

@@ -249,8 +249,8 @@ namespace ZenleRen.Components
                 // validator finds it. It checks the single entry against 0 to 100, not the running
                 // total.
                 builder.OpenComponent<RadzenNumericRangeValidator>(59);
-                builder.AddAttribute(60, "Max", (object)100);
-                builder.AddAttribute(61, "Min", (object)0);
+                builder.AddAttribute(60, "Max", 100);
+                builder.AddAttribute(61, "Min", 0);
                 builder.AddAttribute(62, "Component", "Percentage");
                 builder.CloseComponent();
                 builder.CloseElement();
@@ -315,8 +315,8 @@ namespace ZenleRen.Components
                     builder.AddAttribute(101, "ValueExpression", (Expression<Func<decimal>>)(() => item.Percentage));
                     builder.CloseComponent();
                     builder.OpenComponent<RadzenNumericRangeValidator>(103);
-                    builder.AddAttribute(104, "Max", (object)100);
-                    builder.AddAttribute(105, "Min", (object)0);
+                    builder.AddAttribute(104, "Max", 100);
+                    builder.AddAttribute(105, "Min", 0);
                     builder.AddAttribute(106, "Component", "Percentage");
                     builder.CloseComponent();
                     builder.CloseElement();

@@ -133,7 +133,7 @@ namespace ZenleRen.Components
                 card.AddAttribute(25, "AllowFiltering", true);
                 // The grid binds to the configuration's list rather than to Agendas, so every
                 // place that reloads must copy Agendas.Agendas back into _config.PersonalAgendas.
-                card.AddAttribute(26, "Data", (IEnumerable<Agenda>)_config.PersonalAgendas);
+                card.AddAttribute(26, "Data", _config.PersonalAgendas);
                 card.AddAttribute(27, "FilterText", (string)Loc["Filter"]);
                 card.AddAttribute(28, "ApplyFilterText", (string)Loc["Apply"]);
                 card.AddAttribute(29, "AndOperatorText", (string)Loc["And"]);

@@ -58,7 +58,7 @@ public class MeetingDecisionsCard: ComponentBase {
 
     public async Task EditDecision(MeetingDecision Decision)
     {
-        var newDecision = await dialogService.OpenAsync<AddDecision>(("Edit Decision"),
+        var newDecision = await dialogService.OpenAsync<AddDecision>("Edit Decision",
             new Dictionary<string, object>()
             {
                 { "runningMeeting", runningMeeting },

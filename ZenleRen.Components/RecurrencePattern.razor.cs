@@ -132,7 +132,7 @@ namespace ZenleRen.Components
             {
                 thisRecurrenceRange.Type = RecurrenceRangeType.EndDate;
                 // Only the date part of RecurrenceEnd is kept.
-                thisRecurrenceRange.EndDate = new Microsoft.Kiota.Abstractions.Date((int)RecurrenceEnd.Year, (int)RecurrenceEnd.Month, (int)RecurrenceEnd.Day);
+                thisRecurrenceRange.EndDate = new Microsoft.Kiota.Abstractions.Date(RecurrenceEnd.Year, RecurrenceEnd.Month, RecurrenceEnd.Day);
             }
             // The pattern and range are returned together. Cancelling instead closes the dialog
             // with no result.
