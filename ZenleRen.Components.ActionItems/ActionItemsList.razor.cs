@@ -117,23 +117,19 @@ namespace ZenleRen.Components.ActionItems
 
             if (!string.IsNullOrEmpty(args.Filter))
             {
-                var f = new Radzen.Query();
-                f.Filter = args.Filter;
                 // The filter string from the grid is evaluated by System.Linq.Dynamic.Core against
                 // ZenleRenTask. The names in it come from the column Property values, so those
                 // must match real members.
-                query = query.Where(f.Filter);
+                query = query.Where(args.Filter);
             }
             Console.WriteLine("Done Filter");
 
 
             if (!string.IsNullOrEmpty(args.OrderBy))
             {
-                var o = new Radzen.Query();
-                o.OrderBy = args.OrderBy;
                 // Dynamic ordering runs after filtering and before paging, so a page is always a
                 // slice of the sorted result.
-                query = query.OrderBy(o.OrderBy);
+                query = query.OrderBy(args.OrderBy);
 
             }
             // Skip.Value and Top.Value throw if the grid passes nulls. The loads started in this

@@ -66,12 +66,6 @@ namespace ZenleRen.Components.ActionItems
             // logged only on success.
             Stopwatch mysw = new Stopwatch();
             mysw.Start();
-            DateTimeTimeZone dateCreated = new DateTimeTimeZone();
-            dateCreated.TimeZone = System.TimeZoneInfo.Local.Id;
-            dateCreated.DateTime = model.createdDateTime.ToString();
-            DateTimeTimeZone dateDue = new DateTimeTimeZone();
-            dateDue.TimeZone = System.TimeZoneInfo.Local.Id;
-            dateDue.DateTime = model.dueDateTime.ToString("yyyy-MM-ddTHH:mm:ss.0000");
             // Stars map to Graph importance: 3 is High, 2 is Normal, and both 1 and 0 (nothing
             // picked) fall to Low.
             Importance myval = Importance.Normal;

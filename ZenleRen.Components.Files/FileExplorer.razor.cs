@@ -189,7 +189,7 @@ namespace ZenleRen.Components.Files
                     {
                         // The result is not kept; the listing is fetched again after all three
                         // creates so the new folders show up.
-                        var f = await GraphService.Drives["me"].Items[Root.Id].Children.PostAsync(mFolder);
+                        await GraphService.Drives["me"].Items[Root.Id].Children.PostAsync(mFolder);
                     }
                 }
                 if (files!.Where(a => a.Name == $"{Loc["Documents"]}").FirstOrDefault(Root) == Root)
@@ -205,7 +205,7 @@ namespace ZenleRen.Components.Files
                     };
                     if (GraphService != null)
                     {
-                        var f = await GraphService.Drives["me"].Items[Root.Id].Children.PostAsync(mFolder);
+                        await GraphService.Drives["me"].Items[Root.Id].Children.PostAsync(mFolder);
                     }
                 }
                 _SysLogger.LogDebug($"Creating Corresponenda with title {Loc["Correspondence"]}");
@@ -222,7 +222,7 @@ namespace ZenleRen.Components.Files
                     };
                     if (GraphService != null)
                     {
-                        var f = await GraphService.Drives["me"].Items[Root.Id].Children.PostAsync(mFolder);
+                        await GraphService.Drives["me"].Items[Root.Id].Children.PostAsync(mFolder);
                     }
                 }
             }

@@ -129,8 +129,7 @@ namespace ZenleRen.Components.Projects
           await dialogService.OpenAsync<Projects.AddProject>(Loc["CreateNewProject"], new Dictionary<string, object>());
             try
             {
-                var m = await _graph.Me.Planner.Plans.GetAsync();
-                ProjectsList =m.Value;
+                ProjectsList = (await _graph.Me.Planner.Plans.GetAsync()).Value;
             }
             catch (Exception exp)
             {

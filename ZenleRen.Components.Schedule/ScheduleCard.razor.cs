@@ -97,12 +97,10 @@ namespace ZenleRen.Components.Schedule
 
         private async Task OnSlotSelect(SchedulerSlotSelectEventArgs args)
         {
-            var result = await DialogService.OpenAsync<AddAppointmentPage>(Loc["AddMeeting"],
-                new Dictionary<string, object> { { "Start", args.Start }, { "End", args.Start.AddHours(1) } } );
-
-            // The dialog result is cast to an appointment. The dialog closes with null when
+            // The dialog result is taken as an appointment. The dialog closes with null when
             // cancelled, and nothing is added.
-            ZenleRenAppointment outcome = result;
+            ZenleRenAppointment outcome = await DialogService.OpenAsync<AddAppointmentPage>(Loc["AddMeeting"],
+                new Dictionary<string, object> { { "Start", args.Start }, { "End", args.Start.AddHours(1) } } );
 
             if (outcome != null)
             {

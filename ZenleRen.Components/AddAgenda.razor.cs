@@ -83,8 +83,6 @@ namespace ZenleRen.Components
         }
         private async Task OnSave()
         {          
-            System.Diagnostics.Stopwatch sw = new System.Diagnostics.Stopwatch();
-            sw.Start();
             // Only a named agenda is stored. Without a name, nothing is saved, but the dialog
             // still closes with the agenda as its result.
             if (!string.IsNullOrEmpty(thisAgenda.Name))
@@ -97,8 +95,6 @@ namespace ZenleRen.Components
                 {
                     await O365Agendas.UpdateAsync(thisAgenda);
                 }
-                sw.Stop();
-                 
             }
             // Returns the edited agenda to whoever opened the dialog. Cancel closes with no result
             // instead.
