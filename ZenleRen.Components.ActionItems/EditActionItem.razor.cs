@@ -20,9 +20,9 @@ public partial class EditActionItem
     ZenleRenRecurrance recurrance { get; set; }
     protected override void OnInitialized()
     {
-        // An unset due date (DateTime's default) becomes one week from now, e.g. opened on the 3rd
+        // An unset due date (DateTime.MinValue) becomes one week from now, e.g. opened on the 3rd
         // it shows the 10th.
-        if (model.dueDateTime == new DateTime())
+        if (model.dueDateTime == DateTime.MinValue)
         {
             this.model.dueDateTime = DateTime.Now.AddDays(7);
         }
