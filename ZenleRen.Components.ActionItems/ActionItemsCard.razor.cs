@@ -41,11 +41,11 @@ public class ActionItemsCard : ComponentBase
     protected override async Task OnInitializedAsync()
     {
         await _actionitems.LoadItemsAsync(_graph);
-        var aif = new ActionItemFunctions();
-        var p = await aif.getNextItemsAsync(_graph);
+        var functions = new ActionItemFunctions();
+        var nextItems = await functions.getNextItemsAsync(_graph);
         // Only items with Completed false are kept, so the count checked when rendering counts
         // open items only.
-        actionitemsList = p.ActionItems.Where(a => a.Completed == false ).ToList();
+        actionitemsList = nextItems.ActionItems.Where(a => a.Completed == false ).ToList();
         // Set last so rendering never reaches the list before it is assigned.
         ready = true;
     }

@@ -180,12 +180,12 @@ namespace ZenleRen.Components.ActionItems
 
         protected async Task NewClick()
         {
-            var x = await _dialogService.OpenAsync<AddActionItem>(Loc["AddActionItem"]);
+            var newItem = await _dialogService.OpenAsync<AddActionItem>(Loc["AddActionItem"]);
             // The dialog result is cast directly to ZenleRenTask and appended to the in-memory
             // list, unless the dialog was cancelled (null). The reload below is what makes it appear in the grid.
-            if (x != null)
+            if (newItem != null)
             {
-                totalactionitems.ActionItems.Add((ZenleRenTask)x);
+                totalactionitems.ActionItems.Add((ZenleRenTask)newItem);
             }
 
             LoadDataArgs args = new LoadDataArgs();

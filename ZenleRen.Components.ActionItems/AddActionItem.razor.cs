@@ -68,12 +68,12 @@ namespace ZenleRen.Components.ActionItems
             mysw.Start();
             // Stars map to Graph importance: 3 is High, 2 is Normal, and both 1 and 0 (nothing
             // picked) fall to Low.
-            Importance myval = Importance.Normal;
+            Importance importance = Importance.Normal;
             if (rating == 3)
-            { myval = Importance.High; }
+            { importance = Importance.High; }
             if (rating < 2)
-            { myval = Importance.Low; }
-            model.importance = myval.ToString();
+            { importance = Importance.Low; }
+            model.importance = importance.ToString();
             TodoTask todoTask = new TodoTask();
 
             // Recurrence is set only when MakeRecurring got a pattern back. Without one, the task
@@ -83,7 +83,7 @@ namespace ZenleRen.Components.ActionItems
                 todoTask = new TodoTask
                 {
                     Title = model.title,
-                    Importance = myval,
+                    Importance = importance,
                     DueDateTime = new DateTimeTimeZone
                     {
                         DateTime = model.dueDateTime.ToString("yyyy-MM-ddTHH:mm:ss"),
@@ -103,7 +103,7 @@ namespace ZenleRen.Components.ActionItems
                 todoTask = new TodoTask
                 {
                     Title = model.title,
-                    Importance = myval,
+                    Importance = importance,
                     DueDateTime = new DateTimeTimeZone
                     {
                         DateTime = model.dueDateTime.ToString("yyyy-MM-ddTHH:mm:ss"),

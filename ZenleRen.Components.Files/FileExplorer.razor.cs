@@ -74,21 +74,21 @@ namespace ZenleRen.Components.Files
             }
 
             //Make sure we are in the right (zenleRen365) Folder
-            var Drootfolder = new DriveItem();
+            var appFolder = new DriveItem();
             if (files != null)
             {
                 // FirstOrDefault(Root) returns Root when no child has this name, so "equals Root"
                 // below is the "not found" test; Root must be non-null here or the test cannot
                 // tell a miss from a match.
-                Drootfolder = files!.Where(a => a.Name == "zenleRen365").FirstOrDefault(Root)!;
+                appFolder = files!.Where(a => a.Name == "zenleRen365").FirstOrDefault(Root)!;
             }
 
             // Conflict behavior "fail" makes the create fail rather than add a renamed copy when a
             // folder with this name already exists.
-            if (Drootfolder == Root)
+            if (appFolder == Root)
             {
                 //Create the Folder in the Correct Root
-                var mRootFolder = new DriveItem()
+                var newAppFolder = new DriveItem()
                 {
                     Name = "zenleRen365",
                     Folder = new Folder(),
@@ -99,7 +99,7 @@ namespace ZenleRen.Components.Files
                 };
                 if (GraphService != null)
                 {
-                    Drootfolder = await GraphService.Drives["me"].Items[Root.Id].Children.PostAsync(mRootFolder);
+                    appFolder = await GraphService.Drives["me"].Items[Root.Id].Children.PostAsync(newAppFolder);
                     Agenda agenda = new Agenda() { Name = $"{Loc["StandardMeeting"]}", isTemplate = true };
                     agenda.Items.Add(new AgendaItem
                     {
@@ -111,7 +111,7 @@ namespace ZenleRen.Components.Files
             }
 
             //Make sure we are in the right folder
-            Root = Drootfolder;
+            Root = appFolder;
 
             if (GraphService != null && Root != null)
             {

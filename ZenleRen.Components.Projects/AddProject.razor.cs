@@ -100,30 +100,30 @@ namespace ZenleRen.Components.Projects
             {
                 var thisPlan = await _graph.Planner.Plans.PostAsync(newPlan);
                 _SysLogger.LogDebug("Created Planner Plan with Id " + thisPlan.Id);
-                User myId = await _graph.Me.GetAsync();
+                User me = await _graph.Me.GetAsync();
                 // Plan details are read first only to get their ETag, which the update below requires
                 // in If-Match.
                 PlannerPlanDetails toBeUpdated = await _graph.Planner.Plans[thisPlan.Id]
                     .Details
                     .GetAsync();
                 // A fresh object carries only SharedWith, so the PATCH changes just that property.
-                PlannerPlanDetails updateedDeets = new PlannerPlanDetails();
-                updateedDeets.SharedWith = new PlannerUserIds
+                PlannerPlanDetails updatedDetails = new PlannerPlanDetails();
+                updatedDetails.SharedWith = new PlannerUserIds
                 {
-                    AdditionalData = new Dictionary<string, object> { { myId.Id, true } }
+                    AdditionalData = new Dictionary<string, object> { { me.Id, true } }
                 };
 
                 await _graph.Planner.Plans[thisPlan.Id]
                     .Details
-                    .PatchAsync(updateedDeets, request => request.Headers.Add("If-Match", toBeUpdated.AdditionalData["@odata.etag"].ToString()));
-                PlannerBucket planb = new PlannerBucket();
-                planb.Name = "To do";
-                planb.PlanId = thisPlan.Id;
+                    .PatchAsync(updatedDetails, request => request.Headers.Add("If-Match", toBeUpdated.AdditionalData["@odata.etag"].ToString()));
+                PlannerBucket bucket = new PlannerBucket();
+                bucket.Name = "To do";
+                bucket.PlanId = thisPlan.Id;
                 // Planner order hints sort as strings; " !" is a fixed hint for the first and only
                 // bucket.
-                planb.OrderHint = " !";
+                bucket.OrderHint = " !";
 
-                await _graph.Planner.Buckets.PostAsync(planb);
+                await _graph.Planner.Buckets.PostAsync(bucket);
 
                 ready = true;
                 // Returns the created plan to whoever opened this dialog.

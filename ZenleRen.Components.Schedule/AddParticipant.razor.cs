@@ -68,26 +68,26 @@ namespace ZenleRen.Components.Schedule
                 // The event is read first so the patch can carry the full attendee list; Graph
                 // replaces the Attendees collection on PATCH, so sending only the new entry would drop
                 // everyone already invited.
-                var eventer = await _graph.Me.Events[MeetingId].GetAsync();
+                var liveEvent = await _graph.Me.Events[MeetingId].GetAsync();
 
                 // A fresh Event is patched instead of the fetched one, so only Attendees is sent and
                 // the other event fields are left as stored.
-                Event thisEvts = new Event();
-                if (eventer.Attendees != null)
+                Event updateEvent = new Event();
+                if (liveEvent.Attendees != null)
                 {
-                    thisEvts.Attendees = eventer.Attendees;
+                    updateEvent.Attendees = liveEvent.Attendees;
                 }
                 else
                 {
                     // An event with no attendees yields null here; an empty list keeps ToList below
                     // from throwing.
-                    thisEvts.Attendees = new List<Attendee>();
+                    updateEvent.Attendees = new List<Attendee>();
                 }
 
-                List<Attendee> atts = thisEvts.Attendees.ToList();
+                List<Attendee> attendees = updateEvent.Attendees.ToList();
                 // No duplicate check is made, so an address already on the event is added a second
                 // time.
-                atts.Add(new Attendee
+                attendees.Add(new Attendee
                 {
                     EmailAddress = new EmailAddress
                     {
@@ -96,12 +96,12 @@ namespace ZenleRen.Components.Schedule
                     Type = AttendeeType.Required
                 });
 
-                thisEvts.Attendees = atts;
+                updateEvent.Attendees = attendees;
 
                 _SysLogger.LogDebug("Updating Meeting in Graph");
                 // The running meeting is updated only after this call returns; if the patch throws,
                 // the local list and the dialog stay unchanged.
-                await _graph.Me.Events[MeetingId].PatchAsync(thisEvts);
+                await _graph.Me.Events[MeetingId].PatchAsync(updateEvent);
                 _SysLogger.LogDebug("Done");
 
 

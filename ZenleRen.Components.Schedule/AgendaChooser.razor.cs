@@ -79,10 +79,10 @@ namespace ZenleRen.Components.Schedule
 
         void OnChange(object value, string name)
         {
-            var str = value as IEnumerable<object>;
+            var values = value as IEnumerable<object>;
             // Multi-select values arrive as a sequence and are joined with ", "; a single string
             // passes through unchanged.
-            var val = str != null ? string.Join(", ", str) : value;
+            var val = values != null ? string.Join(", ", values) : value;
             
             _SysLogger.LogDebug($"{val}");
             
@@ -111,14 +111,14 @@ namespace ZenleRen.Components.Schedule
 
             // AddAgenda gets its own freshly loaded O365Agendas, passed as its "O365Agendas"
             // parameter.
-            var resast = await dialogService.OpenAsync<AddAgenda>(Loc["CreateNewAgenda"], new Dictionary<string, object> { { "O365Agendas", Agendas } });
+            var newAgenda = await dialogService.OpenAsync<AddAgenda>(Loc["CreateNewAgenda"], new Dictionary<string, object> { { "O365Agendas", Agendas } });
 
-            if (resast != null)
+            if (newAgenda != null)
             {
                 // The new agenda joins FullAgendaList, where OnChange looks it up, and its name the drop-down.
-                FullAgendaList.Agendas.Add((Agenda)resast);
-                AgendaList.Add(((Agenda)resast).Name);
-                _SysLogger.LogDebug("ADDING " + ((Agenda)resast).Name + " To Agenda List");
+                FullAgendaList.Agendas.Add((Agenda)newAgenda);
+                AgendaList.Add(((Agenda)newAgenda).Name);
+                _SysLogger.LogDebug("ADDING " + ((Agenda)newAgenda).Name + " To Agenda List");
                 StateHasChanged();
             }
 

@@ -35,7 +35,7 @@ namespace ZenleRen.Components.Schedule
         public void OnSubmit()
         {
             // Close the dialog and pass the cancellation reason to the caller.
-            model = formmodel.mode;
+            model = formmodel.Reason;
             // Submit only fires once the required-reason validator passes, so the caller receives
             // the typed reason as the dialog result.
             _dialogService.Close(model);
@@ -47,6 +47,6 @@ namespace ZenleRen.Components.Schedule
     /// </summary>
     public class Cancelmodel
     {
-        public string mode { get; set; }
+        public string Reason { get; set; }
     }
  }

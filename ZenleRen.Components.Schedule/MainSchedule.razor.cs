@@ -111,11 +111,11 @@ public class MainSchedule : ComponentBase{
    async Task LoadData(SchedulerLoadDataEventArgs args)
     {
         _SysLogger.LogDebug("Into LoadData");
-        ScheduleFunctions fun= new ScheduleFunctions();
+        ScheduleFunctions functions= new ScheduleFunctions();
 
         List<ZenleRenAppointment> Updateappointments = new List<ZenleRenAppointment>();
 
-        var GraphResponse = await fun.GetForwardEvents(_graph,args.Start,args.End);
+        var GraphResponse = await functions.GetForwardEvents(_graph,args.Start,args.End);
 
         foreach(var Item in GraphResponse)
         {

@@ -56,9 +56,9 @@ namespace ZenleRen.Components.Schedule
 
             ScheduleFunctions functions = new ScheduleFunctions();
 
-            var maprequest = await functions.GetNextWeeksEvents(_graph);
+            var events = await functions.GetNextWeeksEvents(_graph);
 
-            foreach (Microsoft.Graph.Models.Event e in maprequest)
+            foreach (Microsoft.Graph.Models.Event e in events)
             {
 
                 ZenleRenAppointment tempappt = new ZenleRenAppointment()

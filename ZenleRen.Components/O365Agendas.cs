@@ -104,10 +104,10 @@ namespace ZenleRen.Components
                 }
 
                 // The content is downloaded through the plain HttpClient, not the Graph client.
-                var test1 = await _http.GetStringAsync(downloadValue.ToString());
+                var agendaJson = await _http.GetStringAsync(downloadValue.ToString());
 
 
-                Agenda myDbItem = JsonSerializer.Deserialize<Agenda>(test1);
+                Agenda myDbItem = JsonSerializer.Deserialize<Agenda>(agendaJson);
                 Agendas.Add(myDbItem);
             }
 
