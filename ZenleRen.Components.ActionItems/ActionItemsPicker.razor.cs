@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using ZenleRen365.Shared;
 using Radzen;
 using Radzen.Blazor;
-using Microsoft.Extensions;
 using Microsoft.Graph;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

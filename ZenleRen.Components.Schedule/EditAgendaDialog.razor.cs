@@ -1,5 +1,4 @@
 using ZenleRen365.Shared;
-using System.Diagnostics.Metrics;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Microsoft.Graph;

@@ -1,7 +1,6 @@
 using Microsoft.Graph;
 using Microsoft.Graph.Models;
 using ZenleRen365.Shared;
-using System.Reflection.Metadata.Ecma335;
 
 namespace ZenleRen.Components
 {
