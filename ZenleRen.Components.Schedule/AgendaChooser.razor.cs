@@ -111,14 +111,14 @@ namespace ZenleRen.Components.Schedule
 
             // AddAgenda gets its own freshly loaded O365Agendas, passed as its "O365Agendas"
             // parameter.
-            var newAgenda = await dialogService.OpenAsync<AddAgenda>(Loc["CreateNewAgenda"], new Dictionary<string, object> { { "O365Agendas", Agendas } });
+            Agenda newAgenda = await dialogService.OpenAsync<AddAgenda>(Loc["CreateNewAgenda"], new Dictionary<string, object> { { "O365Agendas", Agendas } });
 
             if (newAgenda != null)
             {
                 // The new agenda joins FullAgendaList, where OnChange looks it up, and its name the drop-down.
-                FullAgendaList.Agendas.Add((Agenda)newAgenda);
-                AgendaList.Add(((Agenda)newAgenda).Name);
-                _SysLogger.LogDebug("ADDING " + ((Agenda)newAgenda).Name + " To Agenda List");
+                FullAgendaList.Agendas.Add(newAgenda);
+                AgendaList.Add(newAgenda.Name);
+                _SysLogger.LogDebug("ADDING " + newAgenda.Name + " To Agenda List");
                 StateHasChanged();
             }
 
