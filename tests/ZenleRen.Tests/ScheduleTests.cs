@@ -46,15 +46,16 @@ public class ScheduleTests : ComponentTestBase
     public async Task ScheduleCardShowsTheWeekAndReloadsAfterAdding()
     {
         await AddEvent("Tomorrow's review", DateTime.Today.AddDays(1).AddHours(9), "dan@fabrikam.com");
-        await AddEvent("Now", DateTime.Now.AddMinutes(30));
         await Services.GetRequiredService<ZenleRenUser>().PopulateAsync(Graph);
         var cut = RenderWithDialogs<ScheduleCard>(p => p.Add(c => c._graph, Graph).Add(c => c.DialogService, DialogService));
-        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".rz-event-content[title='Now']")), Wait);
+        // The day view shows 08:00 to midnight of one day: tomorrow is in the week at any hour the test runs.
+        await cut.InvokeAsync(() => cut.Find("button.rz-next").Click());
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".rz-event-content[title=\"Tomorrow's review\"]")), Wait);
 
         await cut.InvokeAsync(() => cut.FindAll("i").First(i => i.TextContent == "add").Click());
         Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), InDialog("input#start").GetAttribute("value"));
         Dialogs.Find("input#title").Change("Added");
-        Dialogs.Find("input#start").Change(DateTime.Now.AddMinutes(45).ToString("yyyy-MM-ddTHH:mm"));
+        Dialogs.Find("input#start").Change(DateTime.Today.AddDays(1).AddHours(11).ToString("yyyy-MM-ddTHH:mm"));
         Dialogs.Find("form").Submit();
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".rz-event-content[title='Added']")), Wait);
 
