@@ -309,7 +309,7 @@ namespace ZenleRen.Components.Files
             }
             catch (InvalidOperationException cause)
             {
-                _notifyService.Notify(new Radzen.NotificationMessage { Severity = Radzen.NotificationSeverity.Error, Summary = $"{Loc["UploadFailed"]}", Detail = cause.Message, Duration = 3000 });
+                NotifyUploadFailed(cause.Message);
                 isUploading = false;
                 isLoading = false;
                 return;
@@ -326,7 +326,7 @@ namespace ZenleRen.Components.Files
                 }
                 catch
                 {
-                    _notifyService.Notify(new Radzen.NotificationMessage { Severity = Radzen.NotificationSeverity.Error, Summary = $"{Loc["UploadFailed"]}", Detail = $"{Loc["FilesMustBeLess"]}", Duration = 3000 });
+                    NotifyUploadFailed($"{Loc["FilesMustBeLess"]}");
                     isUploading = false;
                     isLoading = false;
                     return;
@@ -390,13 +390,13 @@ namespace ZenleRen.Components.Files
                             else
                             {
                                 _SysLogger.LogDebug("Upload Failed");
-                                _notifyService.Notify(new Radzen.NotificationMessage { Severity = Radzen.NotificationSeverity.Error, Summary = $"{Loc["UploadFailed"]}", Detail = thisFile.Name, Duration = 3000 });
+                                NotifyUploadFailed(thisFile.Name);
                             }
                         }
                         catch (ServiceException cause)
                         {
                             _SysLogger.LogDebug("Error Uploading: " + cause.ToString());
-                            _notifyService.Notify(new Radzen.NotificationMessage { Severity = Radzen.NotificationSeverity.Error, Summary = $"{Loc["UploadFailed"]}", Detail = cause.Message, Duration = 3000 });
+                            NotifyUploadFailed(cause.Message);
                         }
                     }
                 }
@@ -406,6 +406,14 @@ namespace ZenleRen.Components.Files
             // triggers after it completes.
             isLoading = false;
             isUploading = false;
+        }
+
+        /// <summary>
+        /// Shows an upload error for three seconds, with the failed file or the cause as its detail.
+        /// </summary>
+        private void NotifyUploadFailed(string detail)
+        {
+            _notifyService.Notify(new Radzen.NotificationMessage { Severity = Radzen.NotificationSeverity.Error, Summary = $"{Loc["UploadFailed"]}", Detail = detail, Duration = 3000 });
         }
 
         private void ExpandedClicked()
